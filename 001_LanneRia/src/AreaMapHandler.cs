@@ -72,7 +72,7 @@ namespace LanneRia
             }
             return null;
         }
-        public static void SetMapsVisible(bool visited, bool allAreas)
+        public static void SetMapsVisible(bool visited, bool allAreas = false)
         {
             if (allAreas)
             {

@@ -281,7 +281,7 @@ namespace LanneRia
         {
             // Hits on a dead or otherwise non-alive defender have no effect at all: no damage,
             // sound, stamina or push.
-            if (defender.stateGen != CreatureStateGeneral.alive) return;//does nothing if the defender is not alive
+            if (defender.stateGen != CreatureStateGen.alive) return;//does nothing if the defender is not alive
 
             // Special protection cancels the hit entirely; the attacker still gets the recoil
             // push, but no damage, stamina, effects or hooks run.

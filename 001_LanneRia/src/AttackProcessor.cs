@@ -106,7 +106,7 @@ namespace LanneRia
 
             if (attack.Anim != null)
             {
-                animator.SetAnimation(attack.Anim, loop: true, force: true);
+                animator.SetAnimation(attack.Anim, playNow: true, forceNew: true);
             }
 
             subloop = false;
@@ -525,14 +525,14 @@ namespace LanneRia
                         ParticleSystem.Get().emitters.Add(new Emitter(
                             ContentBank.instance.GetTexture("ultra_flash"),
                             pos + new Vector2(Master.facingRight ? -8 : 8, 8),
-                            life: 1,
-                            width: 64,
-                            height: 64,
-                            depth: 9,
-                            loopAnim: false,
-                            flip: 3,
-                            offSet: 0,
-                            rotation: 0,
+                            1,
+                            64,
+                            64,
+                            9,
+                            false,
+                            3,
+                            0,
+                            0,
                             new Emission((Emission obj) =>
                             {
                                 obj.maxAmount = 1;
@@ -544,14 +544,14 @@ namespace LanneRia
                         ParticleSystem.Get().emitters.Add(new Emitter(
                             ContentBank.instance.GetTexture("ultra_flash2"),
                             pos + new Vector2(Master.facingRight ? -9 : 7, 1),
-                            life: 12,
-                            width: 428,
-                            height: 80,
-                            depth: 7,
-                            loopAnim: false,
-                            flip: 3,
-                            offSet: 0,
-                            rotation: 0,
+                            12,
+                            428,
+                            80,
+                            7,
+                            false,
+                            3,
+                            0,
+                            0,
                             new Emission((Emission obj) =>
                             {
                                 obj.maxAmount = 1;
@@ -717,7 +717,7 @@ namespace LanneRia
         /// Terminate the current attack.
         /// </summary>
         /// <param name="emptyEnd">Determines whether the End function is called from the Attack class, or not.</param>
-        public void EndAttack(bool emptyEnd)
+        public void EndAttack(bool emptyEnd = true)
         {
             if (attack != null)
             {

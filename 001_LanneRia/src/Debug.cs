@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LanneRia.Colliders;
 using LanneRia.GameObjects;
-using LanneRia.States.Enemies;
 
 namespace LanneRia
 {

@@ -457,7 +457,7 @@ namespace LanneRia
         {
 
             //during attack or anything, don't animate; let attack code take over
-            if (((this.attackProcessor.Active == true) || (stateGen != CreatureStateGeneral.normal)))
+            if (((this.attackProcessor.Active == true) || (stateGen != CreatureStateGen.alive)))
                 return;
 
             //YOU JUMPIN

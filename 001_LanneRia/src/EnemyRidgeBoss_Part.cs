@@ -456,7 +456,7 @@ namespace LanneRia
                 {
 
                   //case normal
-                  if (this.stateGen == CreatureStateGeneral.normal)
+                  if (this.stateGen == CreatureStateGen.alive)
                   {
                     spriteBatch.Draw(
                       this.texture,
@@ -503,7 +503,7 @@ namespace LanneRia
             //splash code
             void _HandleSplash()
             {
-                if (this.stateGen != CreatureStateGeneral.normal) return;
+                if (this.stateGen != CreatureStateGen.alive) return;
                 float wY = boss.water_y;
 
                 // Both directions count, but a frame that starts exactly on the water line is

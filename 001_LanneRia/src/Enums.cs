@@ -62,6 +62,7 @@ namespace LanneRia
         allowJumpCancel = 1 << 15,
         pushback = 1 << 16,
         no_push = 1 << 17,
+        spikesOnHit = 1 << 18,
     }
     /// <summary>
     /// Used in the parry system.

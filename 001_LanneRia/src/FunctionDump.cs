@@ -17,7 +17,7 @@ namespace LanneRia
     /// </summary>
     public static class FunctionDump
     {
-        public static string ReplacePattern(string textToReplace, string pattern, string replace)
+        public static string ReplacePattern(this string textToReplace, string pattern, string replace)
         {
             // pattern must be non-empty, since string.Replace throws on an empty one. The match is
             // case-sensitive and replaces every occurrence.
@@ -25,7 +25,7 @@ namespace LanneRia
             return textToReplace;
         }
 
-        public static string RemoveLetters(string textToReplace)
+        public static string RemoveLetters(this string textToReplace)
         {
             // Drops every character that is not an ASCII digit, including signs and decimal
             // points, so "-12.5" becomes "125".
@@ -40,7 +40,7 @@ namespace LanneRia
             return textToReplace;
         }
 
-        public static string ReplaceInputPatternKeyboard(string textToReplace)
+        public static string ReplaceInputPatternKeyboard(this string textToReplace)
         {
             textToReplace = textToReplace.Replace("Oem", "");
             // A bare "Left" or "Right" is kept whole, and only longer names are shortened. For
@@ -56,7 +56,7 @@ namespace LanneRia
             return textToReplace;
         }
 
-        public static string ReplaceInputPatternPad(string textToReplace)
+        public static string ReplaceInputPatternPad(this string textToReplace)
         {
             textToReplace = textToReplace.Replace("LeftThumbstick", "LS ")
                 .Replace("RightThumbStick", "RS ")
@@ -196,7 +196,7 @@ namespace LanneRia
             return defaultColor;
         }
 
-        public static Xna.Color ColorFromTiledProperty(Squared.Tiled.Map m, string property, Xna.Color defaultColor)
+        public static Xna.Color ColorFromTiledProperty(Squared.Tiled.Map m, string property, Xna.Color defaultColor = default)
         {
             if (m.Properties.ContainsKey(property))
             {
@@ -205,7 +205,7 @@ namespace LanneRia
             return defaultColor;
         }
 
-        public static Xna.Color ColorFromTiledProperty(Squared.Tiled.Object o, string property, Xna.Color defaultColor)
+        public static Xna.Color ColorFromTiledProperty(Squared.Tiled.Object o, string property, Xna.Color defaultColor = default)
         {
             if (o.Properties.ContainsKey(property))
             {

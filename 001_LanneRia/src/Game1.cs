@@ -7,14 +7,12 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using LanneRia.Colliders;
 using LanneRia.GameObjects;
 using Squared.Tiled;
 using Microsoft.Xna.Framework.Media;
-using Steamworks;
 using Object = Squared.Tiled.Object;
 
 namespace LanneRia
@@ -1090,19 +1088,19 @@ namespace LanneRia
             //Final Evil boss at front door.
             if (roomID == 20)
             {
-                EnemyBossFinal boss = new EnemyBossFinal(new Vector2(368, 423), 32, 58, healthPoints: 60);
+                EnemyBossFinal boss = new EnemyBossFinal(new Vector2(368, 423), 32, 58, hp: 60);
                 boss.roomID = roomID;
                 roomObjects.Add(boss);
             }
             else if (roomID == 53)
             {
-                EnemyRidgeBoss boss = new EnemyRidgeBoss(new Vector2(288, 423), 32, 58, healthPoints: 60);
+                EnemyRidgeBoss boss = new EnemyRidgeBoss(new Vector2(288, 423), 32, 58, hp: 60);
                 boss.roomID = roomID;
                 roomObjects.Add(boss);
             }
             else if (roomID == 71)
             {
-                EnemyMonasteryBoss boss = new EnemyMonasteryBoss(new Vector2(288, 423), 32, 58, healthPoints: 60);
+                EnemyMonasteryBoss boss = new EnemyMonasteryBoss(new Vector2(288, 423), 32, 58, hp: 60);
                 boss.roomID = roomID;
                 roomObjects.Add(boss);
             }
@@ -2162,7 +2160,7 @@ namespace LanneRia
                     if (group.Objects.ContainsKey(nameida))
                     {
                         Object socks = group.Objects[nameida];
-                        KittyCat kitty = new KittyCat(new Vector2(socks.X, socks.Y - socks.Height), 10, 10, healthPoints: 999, facingRight: RNG.Coinflip());
+                        KittyCat kitty = new KittyCat(new Vector2(socks.X, socks.Y - socks.Height), 10, 10, hp: 999, faceRight: RNG.Coinflip());
                         gameObjects.Add(kitty);
                     }
 
@@ -2175,7 +2173,7 @@ namespace LanneRia
                         bool Patrolling = FunctionDump.BoolFromTiledProperty(socks, "Patrolling");
                         bool shouldRespawn = FunctionDump.BoolFromTiledProperty(socks, "Respawn", true);
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 6);
-                        EnemyTall enemy = new EnemyTall(new Vector2(socks.X, socks.Y - socks.Height), 32, 63, healthPoints: healthPoints, facingRight: facingRight);
+                        EnemyTall enemy = new EnemyTall(new Vector2(socks.X, socks.Y - socks.Height), 32, 63, hp: healthPoints, faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2201,8 +2199,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 3);
 
                         EnemyShort enemy = new EnemyShort(new Vector2(socks.X,
-                            socks.Y - socks.Height), 21, 42, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 21, 42, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2225,8 +2223,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 5);
 
                         EnemyBow enemy = new EnemyBow(new Vector2(socks.X,
-                            socks.Y - socks.Height), 21, 34, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 21, 34, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2244,8 +2242,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 5);
 
                         EnemyAxeThrower enemy = new EnemyAxeThrower(new Vector2(socks.X,
-                            socks.Y - socks.Height), 21, 34, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 21, 34, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2266,8 +2264,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 9);
 
                         EnemySpear enemy = new EnemySpear(new Vector2(socks.X,
-                            socks.Y - socks.Height), 21, 42, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 21, 42, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2290,8 +2288,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 3);
 
                         EnemySpider enemy = new EnemySpider(new Vector2(socks.X,
-                            socks.Y - socks.Height), 30, 26, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 30, 26, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2307,8 +2305,8 @@ namespace LanneRia
                         bool shouldRespawn = FunctionDump.BoolFromTiledProperty(socks, "Respawn", true);
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 1);
                         EnemyFish enemy = new EnemyFish( new Vector2(socks.X,
-                            socks.Y - socks.Height), 32, 15, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 32, 15, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2323,8 +2321,8 @@ namespace LanneRia
                         bool shouldRespawn = FunctionDump.BoolFromTiledProperty(socks, "Respawn", true);
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 1);
                         EnemyEvilEye enemy = new EnemyEvilEye(new Vector2(socks.X,
-                            socks.Y - socks.Height), 20, 20, healthPoints: healthPoints,
-                            facingRight: true);
+                            socks.Y - socks.Height), 20, 20, hp: healthPoints,
+                            faceRight: true);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2340,8 +2338,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 2);
                         bool facingRight = FunctionDump.BoolFromTiledProperty(socks, "FacingRight",true);
                         EnemyCreep enemy = new EnemyCreep(new Vector2(socks.X,
-                            socks.Y - socks.Height), 16, 16, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 16, 16, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2357,8 +2355,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 2);
                         bool facingRight = FunctionDump.BoolFromTiledProperty(socks, "FacingRight", true);
                         EnemyBonehead enemy = new EnemyBonehead(new Vector2(socks.X,
-                            socks.Y - socks.Height), 20, 20, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 20, 20, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2373,8 +2371,8 @@ namespace LanneRia
                         bool shouldRespawn = FunctionDump.BoolFromTiledProperty(socks, "Respawn", true);
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 0.5f);
                         EnemyBat enemy = new EnemyBat(new Vector2(socks.X,
-                            socks.Y - socks.Height), 20, 20, healthPoints: healthPoints,
-                            facingRight: true);
+                            socks.Y - socks.Height), 20, 20, hp: healthPoints,
+                            faceRight: true);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2390,8 +2388,8 @@ namespace LanneRia
                         bool shouldRespawn = FunctionDump.BoolFromTiledProperty(socks, "Respawn", true);
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 2);
                         EnemyWorm enemy = new EnemyWorm(new Vector2(socks.X,
-                            socks.Y - socks.Height), 63, 31, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 63, 31, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2410,8 +2408,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 10);
 
                         EnemyMageFire enemy = new EnemyMageFire(new Vector2(socks.X,
-                            socks.Y - socks.Height), 32, 63, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 32, 63, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2435,8 +2433,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 10);
 
                         EnemyMageIce enemy = new EnemyMageIce(new Vector2(socks.X,
-                            socks.Y - socks.Height), 32, 63, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 32, 63, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2460,8 +2458,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 10);
 
                         EnemyMagePoison enemy = new EnemyMagePoison(new Vector2(socks.X,
-                            socks.Y - socks.Height), 32, 63, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height), 32, 63, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2486,8 +2484,8 @@ namespace LanneRia
                         // Heavy enemies never get more than 8 HP, even though the default is 12.
                         if (healthPoints > 8) healthPoints = 8;
                         EnemyHeavy enemy = new EnemyHeavy(new Vector2(socks.X,
-                            socks.Y - socks.Height - 8), 32, 55, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height - 8), 32, 55, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2511,8 +2509,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 12);
 
                         EnemyHeavyRed enemy = new EnemyHeavyRed(new Vector2(socks.X,
-                            socks.Y - socks.Height - 8), 32, 55, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height - 8), 32, 55, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2536,8 +2534,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 12);
 
                         EnemyHeavyHammer enemy = new EnemyHeavyHammer(new Vector2(socks.X,
-                            socks.Y - socks.Height - 8), 32, 55, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height - 8), 32, 55, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2561,8 +2559,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 12);
 
                         EnemyBearBig enemy = new EnemyBearBig(new Vector2(socks.X+4,
-                            socks.Y - socks.Height - 8), 28, 55, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height - 8), 28, 55, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2586,8 +2584,8 @@ namespace LanneRia
                         float healthPoints = FunctionDump.FloatFromTiledProperty(socks, "HP", 12);
 
                         EnemyElk enemy = new EnemyElk(new Vector2(socks.X,
-                            socks.Y - socks.Height + 11), 21, 31, healthPoints: healthPoints,
-                            facingRight: facingRight);
+                            socks.Y - socks.Height + 11), 21, 31, hp: healthPoints,
+                            faceRight: facingRight);
                         enemy.shouldRespawn = shouldRespawn;
                         enemy.roomID = room;
                         enemy.Ambush = FunctionDump.IntFromTiledProperty(socks, "Ambush", -666);
@@ -2652,8 +2650,8 @@ namespace LanneRia
                             if (healthPoints < 40) healthPoints = 40;
 
                             EnemyBossCentaur enemy = new EnemyBossCentaur(new Vector2(socks.X,
-                                socks.Y - socks.Height), 144, 95, healthPoints: healthPoints,
-                                facingRight: facingRight);
+                                socks.Y - socks.Height), 144, 95, hp: healthPoints,
+                                faceRight: facingRight);
                             gameObjects.Add(enemy);
 
                             enemy.shouldRespawn = shouldRespawn;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using LanneRia.GameObjects;
-using LanneRia.GameObjects.Bosses;
-using LanneRia.GameObjects.Dialogue;
 using System.Linq;
 using LanneRia.Colliders;
 using Microsoft.Xna.Framework;
-using Steamworks;
 
 
 namespace LanneRia{
@@ -350,7 +347,7 @@ namespace LanneRia{
 			return false;
 		}
 
-		public static void UltraFlash(int frames)
+		public static void UltraFlash(int frames = 24)
 		{
 			instance.super_move_pause = frames; 
 		}

@@ -851,7 +851,7 @@ namespace LanneRia
                 }
             }
             ItemEnum ie = (ItemEnum)Enum.Parse(typeof(ItemEnum), d.CurrentSub);
-            if (ie != ItemEnum.none)
+            if (ie != ItemEnum.None)
             {
                 GameManager.GetPlayer().curSubweapon = GameManager.GetPlayer().subweapons.First(item => item.sub == ie);
             }

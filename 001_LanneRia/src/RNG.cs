@@ -70,7 +70,7 @@ namespace LanneRia
             return objs[GetI(0, objs.Length - 1)];
         }
 
-        public static T SelectRandom<T>(List<T> objs)
+        public static T SelectRandom<T>(this List<T> objs)
         {
             return objs[GetI(0, objs.Count - 1)];
         }

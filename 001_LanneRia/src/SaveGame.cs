@@ -355,10 +355,9 @@ namespace LanneRia {
                 }
                 RoomManager.instance.ChangeRoomTo(data.RoomID, true, true);
                 Rect worldCollider = p.worldCollider;
-                Vector2 cleanPos;
                 // When the saved spot is not inside ground, the player is dropped onto the ground;
                 // otherwise the player is pushed up out of it.
-                if (!Collision.CollisionWithGround(worldCollider, out cleanPos))
+                if (!Collision.CollisionWithGround(worldCollider))
                     Collision.GroundCreature(p, -1);
                 else p.Position = Collision.ShuntAboveGround(p.worldCollider, 0);
             }

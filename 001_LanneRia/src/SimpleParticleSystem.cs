@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using LanneRia.Colliders;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Collections.Generic;
@@ -104,7 +105,7 @@ namespace LanneRia {
 
             Texture2D tex = ContentBank.instance.pixel;
 
-            if (element == AttackElement.Slashing) {
+            if (element == AttackElement.Slash) {
                 switch (RNG.GetI(1, 8)) {
                     case 1: sizex = 78; sizey = 92; fcount = 4; durMod = 2;
                         tex = ContentBank.instance.GetTexture("slashblood1"); break;

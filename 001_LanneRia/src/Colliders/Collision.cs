@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using LanneRia.GameObjects;
-using LanneRia.Progression;
 using Microsoft.Xna.Framework;
 
 namespace LanneRia.Colliders
@@ -940,7 +939,7 @@ namespace LanneRia.Colliders
             {
                 // Only creatures with the default AI state can block. Attacks, NPCs and lamps
                 // never block.
-                if (c.stateGen != default(AIState)) continue;
+                if (c.stateGen != default(CreatureStateGen)) continue;
                 if (c.type == CreatureType.attack) continue;
                 if (c.type == CreatureType.npc) continue; ;
                 if (c.Name == "Lamp") continue;

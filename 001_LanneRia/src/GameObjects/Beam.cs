@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using LanneRia.Colliders;
-using LanneRia.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Steamworks;
 
 namespace LanneRia.GameObjects
 {
@@ -469,7 +467,7 @@ namespace LanneRia.GameObjects
 
             // A cheap early out: creatures more than 300 from the beam line are never tested
             // further.
-            if (Utility.FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, c.Position) > 300) // out of range to even bother
+            if (FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, c.Position) > 300) // out of range to even bother
             {
                 return false;
             }
@@ -479,19 +477,19 @@ namespace LanneRia.GameObjects
                 if (r.Data == 1)
                 {
                     inTrCast = false;
-                    if (Utility.FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getBottomLeftCorner) <= curWidth)
+                    if (FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getBottomLeftCorner) <= curWidth)
                     {
                         inTrCast = true;
                     }
-                    else if (Utility.FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getBottomRightCorner) <= curWidth)
+                    else if (FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getBottomRightCorner) <= curWidth)
                     {
                         inTrCast = true;
                     }
-                    else if (Utility.FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getTopRightCorner) <= curWidth)
+                    else if (FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getTopRightCorner) <= curWidth)
                     {
                         inTrCast = true;
                     }
-                    else if (Utility.FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getTopLeftCorner) <= curWidth)
+                    else if (FunctionDump.Dist_PointToVecPerpendicular(bStart, bEnd, r.getTopLeftCorner) <= curWidth)
                     {
                         inTrCast = true;
                     }

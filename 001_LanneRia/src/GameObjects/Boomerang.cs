@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LanneRia.Colliders;
-using LanneRia.StateManagement;
 
 namespace LanneRia.GameObjects
 {
@@ -446,7 +445,7 @@ namespace LanneRia.GameObjects
             ignoreGravity = 999;
             FunctionDump.EmitPixelParticles
             (RNG.GetI(40, 56), worldCollider.getCenter, new Color(afterImageColor, 0.8f), 24, 32, -3, 3, -3, 3);
-            Hitspark.CreateHitspark(HitsparkType.BasicCrit, worldCollider.getCenter, RNG.Coinflip(), true, RNG.GetI(0, 3) * 90);
+            Hitspark.CreateHitspark(0, worldCollider.getCenter, RNG.Coinflip(), true, RNG.GetI(0, 3) * 90);
         }
 
         public static void Poke()

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using LanneRia.Maps;
-using LanneRia.StateManagement;
 
 namespace LanneRia.GameObjects
 {
@@ -167,7 +165,7 @@ namespace LanneRia.GameObjects
                 }
             }
             // The loop body runs once per emitter callback, since the bound is 1.
-            ParticleSystem.Get().emitters.Add(new Emitter(ContentBank.instance.GetTexture("bossSmoke"), Position, 15, 52, 52, 4, false, 4, 0, 0, emit => {
+            ParticleSystem.Get().emitters.Add(new Emitter(ContentBank.instance.GetTexture("bossSmoke"), Position, 15, 52, 52, 4, false, 4, 0, 0, new Emission(emit => {
                     for (int a = 0; a < 1; a++)
                     {
                         emit.life = 20;
@@ -176,7 +174,7 @@ namespace LanneRia.GameObjects
                         emit.offSet = new Vector2(RNG.GetF(-10f, 60f), RNG.GetF(0f, 128f));
                         emit.Fire();
                     }
-                }));
+                })));
             base.Die();
         }
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LanneRia.Colliders;
-using LanneRia.StateManagement;
 
 namespace LanneRia.GameObjects
 {

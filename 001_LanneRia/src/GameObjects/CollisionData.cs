@@ -1,5 +1,4 @@
 using LanneRia.Colliders;
-using LanneRia.Drawables;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

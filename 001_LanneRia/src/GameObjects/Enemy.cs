@@ -184,7 +184,7 @@ namespace LanneRia.GameObjects
 			// UpdateAI and CheckAttacks only run when the enemy is unhurt, unstunned, not
 			// suspended and standing, unless alwaysUpdateAI is set. Otherwise the enemy just slows
 			// to a stop.
-			if (alwaysUpdateAI || hurt <= 0 && stun <= 0 && !SuspendMovementAndAttacks && stateGen == CreatureStateGen.standing)
+			if (alwaysUpdateAI || hurt <= 0 && stun <= 0 && !SuspendMovementAndAttacks && stateGen == CreatureStateGen.alive)
 			{
 				UpdateAI();
 				CheckAttacks();

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Diagnostics;
-using Prop;
 
 namespace LanneRia.GameObjects
 {

@@ -1,9 +1,7 @@
-using LanneRia.AI;
 using LanneRia.Colliders;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using System;
-using static LanneRia.AI.AILevels;
 
 
 namespace LanneRia.GameObjects

@@ -1148,7 +1148,7 @@ namespace LanneRia.GameObjects
                                 {
                                     if (Collision.Between(worldCollider, p.worldCollider))
                                     {
-                                        p.TakeDamage(1000, facingRight);
+                                        p.TakeDamage(1000, facingRight, AFlag.empty);
                                     }
                                 }
                             }

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using LanneRia.Colliders;
 using System.Collections.Generic;
 
 namespace LanneRia.GameObjects

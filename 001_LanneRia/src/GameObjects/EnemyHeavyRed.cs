@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanneRia.Colliders;
-using LanneRia.Particles;
-using LanneRia.Colliders.ShapeSheetGarbage;
 
 using Microsoft.Xna.Framework;
-using Steamworks;
 
 namespace LanneRia.GameObjects
 {
@@ -416,7 +413,7 @@ namespace LanneRia.GameObjects
         {
             if (!attackProcessor.Active)
             {
-                if (stateGen == CreatureStateGen.normal)
+                if (stateGen == CreatureStateGen.alive)
                 {
                     if (hurt > 0)
                     {

@@ -1,6 +1,5 @@
 using LanneRia.Colliders;
 using LanneRia.GameObjects;
-using LanneRia.Particles;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
@@ -571,7 +570,7 @@ namespace LanneRia.GameObjects
         {
             if (!attackProcessor.Active)
             {
-                if (stateGen == CreatureStateGen.normal)
+                if (stateGen == CreatureStateGen.alive)
                 {
                     if(teleport)
                     {

@@ -2,7 +2,6 @@ namespace LanneRia.GameObjects
 {
     using System;
     using Microsoft.Xna.Framework;
-    using LanneRia.Projectiles;
     using LanneRia.Colliders;
     using System.Collections.Generic;
 
@@ -97,7 +96,7 @@ namespace LanneRia.GameObjects
                 outline = new OutlineGlow();
             }
 
-            outline.Initialize(this, Color.Cyan, alpha: 255, regular: true, speed: 1, max: 255, min: 128);
+            outline.Initialize(this, Color.Cyan, 255, true, 1, 255, 128);
             this.Player = GameManager.GetPlayer();
             fieryDeath = true;
             fieryDeathFires = 6;
@@ -166,7 +165,7 @@ namespace LanneRia.GameObjects
             }
 
             #region Horizontal movement
-            if (horizMove == HorizMove.stationary || charLock)
+            if (horizMove == HorizMove.none || charLock)
             {
                 stateMove = CreatureStateMove.stand;
                 StopMoving();
@@ -333,7 +332,7 @@ namespace LanneRia.GameObjects
                     return;
                 }
             }
-            Projectiles.BigIceshard newIce = new Projectiles.BigIceshard(new Vector2(box.getX, box.getY), 32, 48, 999f, facingRight);
+            BigIceshard newIce = new BigIceshard(new Vector2(box.getX, box.getY), 32, 48, 999f, facingRight);
 
             RoomManager.instance.currentRoom.AddExtraEnemy(newIce);
         }
@@ -344,7 +343,7 @@ namespace LanneRia.GameObjects
         /// </summary>
         private void CastProjectiles()
         {
-            Projectiles.IceProjectile newProjectile = new Projectiles.IceProjectile(worldCollider.getCenter - new Vector2((facingRight ? -32 : 32) * (iceInPlace - 2), 112), 32, 32, 999f, facingRight);
+            IceProjectile newProjectile = new IceProjectile(worldCollider.getCenter - new Vector2((facingRight ? -32 : 32) * (iceInPlace - 2), 112), 32, 32, 999f, facingRight);
 
             // Extra 16 px left offset when facing left, so the row mirrors around the mage.
             if (!facingRight)
@@ -570,7 +569,7 @@ namespace LanneRia.GameObjects
         protected override void HandleAnimStates()
         {
 
-            if (!attackProcessor.Active && stateGen == CreatureStateGen.normal)
+            if (!attackProcessor.Active && stateGen == CreatureStateGen.alive)
             {
                 if (teleport)
                 {

@@ -3,7 +3,6 @@ namespace LanneRia.GameObjects
     using System;
     using System.Collections.Generic;
     using Microsoft.Xna.Framework;
-    using LanneRia.Projectiles;
     using LanneRia.Colliders;
 
     /// <summary>
@@ -116,7 +115,7 @@ namespace LanneRia.GameObjects
                 outline = new OutlineGlow();
             }
 
-            outline.Initialize(this, Color.Purple, alpha: 255, regular: true, speed: 1, max: 255, min: 128);
+            outline.Initialize(this, Color.Purple, 255, true, 1, 255, 128);
             this.Player = GameManager.GetPlayer();
             fieryDeath = true;
             fieryDeathFires = 6;
@@ -182,7 +181,7 @@ namespace LanneRia.GameObjects
             }
 
             #region Horizontal movement
-            if (horizMove == HorizMove.stationary || charLock)
+            if (horizMove == HorizMove.none || charLock)
             {
                 stateMove = CreatureStateMove.stand;
                 StopMoving();
@@ -540,7 +539,7 @@ namespace LanneRia.GameObjects
 
         protected override void HandleAnimStates()
         {
-            if (!attackProcessor.Active && stateGen == CreatureStateGen.normal)
+            if (!attackProcessor.Active && stateGen == CreatureStateGen.alive)
             {
                 if (teleport)
                 {

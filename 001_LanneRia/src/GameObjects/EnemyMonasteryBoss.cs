@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using LanneRia.Colliders;
-using LanneRia.GameObjects.GymGameObjects;
 
 namespace LanneRia.GameObjects
 {

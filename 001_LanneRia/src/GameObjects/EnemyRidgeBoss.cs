@@ -1,4 +1,3 @@
-using LanneRia.GameObjects.Attacks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using LanneRia.Colliders;
-using LanneRia.GameObjects.Attacks.Patterns;
 
 namespace LanneRia.GameObjects
 {
@@ -1676,7 +1674,7 @@ namespace LanneRia.GameObjects
 
                 SimpleParticleSystem.CreateSimpleAnimatedParticle(ContentBank.instance.GetTexture("waterpillar1"), Color.White,
                                                                      new Vector2(this.Position.X, (float)this.water_y) - new Vector2(64, 176),
-                                                                     Vector2.Zero, 999, 0, 4, 128, 176, 4, 2, lighter: false);
+                                                                     Vector2.Zero, 999, 0, 4, 128, 176, 4, 2);
             }
 
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LanneRia.Colliders;
-using LanneRia.Controls;
 using Microsoft.Xna.Framework;
 
 namespace LanneRia.GameObjects
@@ -183,7 +182,7 @@ namespace LanneRia.GameObjects
 
         protected override void HandleAnimStates()
         {
-            if (attackProcessor.Active == false && stateGen == CreatureStateGeneric.standard && collisions.airTime <= 0)
+            if (attackProcessor.Active == false && stateGen == CreatureStateGen.alive && collisions.airTime <= 0)
             {
                 if (hurt > 0)
                 {

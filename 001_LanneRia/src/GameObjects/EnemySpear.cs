@@ -1,5 +1,4 @@
 using LanneRia.Colliders;
-using LanneRia.Controls;
 using Microsoft.Xna.Framework;
 
 namespace LanneRia.GameObjects
@@ -435,7 +434,7 @@ namespace LanneRia.GameObjects
 
         protected override void HandleAnimStates()
         {
-            if (attackProcessor.Active == false && stateGen == CreatureStateGeneric.standard && collisions.airTime <= 0)
+            if (attackProcessor.Active == false && stateGen == CreatureStateGen.alive && collisions.airTime <= 0)
             {
                 if (hurt > 0)
                 {

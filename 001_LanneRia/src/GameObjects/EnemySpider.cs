@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanneRia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Xml.Linq;
 using LanneRia.Colliders;
-using LanneRia.GameObjects.AttackObjects;
-using LanneRia.GameObjects.Attacks;
 
 namespace LanneRia.GameObjects
 {
@@ -319,7 +316,7 @@ namespace LanneRia.GameObjects
                 {
                     // Patrolling spiders also need the player's box within 24 pixels above or
                     // below their own, which stops attacks through floors on tall patrol zones.
-                    if (type != SpawnType.patrol ||
+                    if (baseAI != BaseAI.patrol ||
                         (worldCollider.getTop - 24 < Player.worldCollider.getBottom && //for patrollers, make sure the zone isn't too vertical, 
                         worldCollider.getBottom + 24 > Player.worldCollider.getTop))
                     {

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using LanneRia.Scenes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using LanneRia.GameObjects.AttackObjects;
-using LanneRia.GameObjects.Attacks;
 
 namespace LanneRia.GameObjects
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using LanneRia.TileEngine;
 using LanneRia.Colliders;
 using LanneRia.GameObjects;
 

@@ -56,7 +56,8 @@ namespace LanneRia.GameObjects
         prop,
         attack,
         npc,
-        trainingdummy
+        trainingdummy,
+        flying
     }
 
     //Direction

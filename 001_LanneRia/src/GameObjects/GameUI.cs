@@ -252,7 +252,7 @@ namespace LanneRia.GameObjects
         private void DrawSub(SpriteBatch spriteBatch, Vector2 drawPos, Color drawCol)
         {
             SubWeapon sub = GameManager.GetPlayer().curSubweapon;
-            if (sub.sub == Subweapon.none)
+            if (sub.sub == ItemEnum.None)
                 return;
 
             float cooldownAlpha = 1f;

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using LanneRia.Colliders;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace LanneRia.GameObjects

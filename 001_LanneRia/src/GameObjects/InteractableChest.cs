@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using LanneRia.GameManagers;
 
 namespace LanneRia.GameObjects
 {

@@ -1,5 +1,4 @@
 using LanneRia.Colliders;
-using LanneRia.GameManagers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 namespace LanneRia.GameObjects

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using LanneRia.Colliders;
-using LanneRia.StateManagement;
 
 namespace LanneRia.GameObjects
 {

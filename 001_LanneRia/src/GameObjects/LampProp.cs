@@ -1,5 +1,4 @@
 using LanneRia.Colliders;
-using LanneRia.GameObjects.AI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -179,7 +178,7 @@ namespace LanneRia.GameObjects
                 // Two pixels are trimmed off each side so particles come from the glass, not the
                 // frame.
                 Rect r = new Rect(worldCollider.getX + 2, worldCollider.getY, Width - 4, Height);
-                FunctionDump.EmitPixelParticles(RNG.GetI(16, 24), r, new Color(LightColor, RNG.GetF(0.4f, 0.8f)), 30, 40, 0, 0, ySpeedMin: -1, ySpeedMax: -0.34f);
+                FunctionDump.EmitPixelParticles(RNG.GetI(16, 24), r, new Color(LightColor, RNG.GetF(0.4f, 0.8f)), 30, 40, 0, 0, velYMin: -1, velYMax: -0.34f);
             }
 
             if (GameManager.instance.lowQ == false)

@@ -306,7 +306,7 @@ namespace LanneRia.GameObjects
         {
             switch (stateGen)
             {
-                case CreatureStateGen.idle:
+                case CreatureStateGen.alive:
                     // Plays the idle sound every 30 ticks.
                     if (t % 30 == 0)
                         AudioManager.PlaySound("Monastery_Heart_Idle");

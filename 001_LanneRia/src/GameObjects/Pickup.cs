@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
-using Steamworks;
 using LanneRia.Colliders;
 
 namespace LanneRia.GameObjects
@@ -304,7 +302,7 @@ namespace LanneRia.GameObjects
         /// Same fallback chain as ThrowPickup, but the retry radius grows each attempt and the
         /// pickup is given a stronger upward toss.
         /// </summary>
-        public static void ThrowPickupItem(ItemEnum ItemToPickup, Vector2 pos, float maxrange)
+        public static void ThrowPickupItem(ItemEnum ItemToPickup, Vector2 pos, float maxrange = 32)
         {
             if (RoomManager.instance.currentRoom == null) return;
 
@@ -398,7 +396,7 @@ namespace LanneRia.GameObjects
         public static Pickup CreateItem(Vector2 pos, ItemEnum ItemToPickup)
         {
             // These values produce the empty dummy, which never draws.
-            if (ItemToPickup == ItemEnum.Exit || ItemToPickup == ItemEnum.NULL)
+            if (ItemToPickup == ItemEnum.Exit || ItemToPickup == ItemEnum.None)
             {
                 return new Pickup();
             }

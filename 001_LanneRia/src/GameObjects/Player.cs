@@ -2777,7 +2777,7 @@ namespace LanneRia.GameObjects
                         }
                         else
                         {
-                            Animator.SetAnimation(Animator.AnimationCache["blockLow"], true, forceOverlap: false, overrideFrameIndex: 2);
+                            Animator.SetAnimation(Animator.AnimationCache["blockLow"], true, forceNew: false, startFrame: 2);
                             if (Animator.GetFrameIndex == 3)
                             {
                                 if (stun > 0)
@@ -2867,7 +2867,7 @@ namespace LanneRia.GameObjects
                     {
                         if (Animator.GetFrameIndex < 2)
                         {
-                            Animator.SetAnimation(Animator.AnimationCache["jump"], true, forceOverlap: false, overrideFrameIndex: setFrame);
+                            Animator.SetAnimation(Animator.AnimationCache["jump"], true, forceNew: false, startFrame: setFrame);
                         }
                         if (Animator.currentAnim.Name == "charJump")
                         {
@@ -2876,7 +2876,7 @@ namespace LanneRia.GameObjects
                                 setFrame = Animator.GetFrameIndex - 1;
                             }
                         }
-                        Animator.SetAnimation(Animator.AnimationCache["dash_v"], true, forceOverlap: false, overrideFrameIndex: setFrame);
+                        Animator.SetAnimation(Animator.AnimationCache["dash_v"], true, forceNew: false, startFrame: setFrame);
                         Animator.SetSubLoop(2, 3, 600000);
                     }
                     else
@@ -2899,7 +2899,7 @@ namespace LanneRia.GameObjects
                         {
                             setFrame += 1;
                         }
-                        Animator.SetAnimation(Animator.AnimationCache["jump"], true, forceOverlap: false, overrideFrameIndex: setFrame);
+                        Animator.SetAnimation(Animator.AnimationCache["jump"], true, forceNew: false, startFrame: setFrame);
                         Animator.SetSubLoop(3, 4, 600000);
                     }
                 }
@@ -3596,7 +3596,7 @@ namespace LanneRia.GameObjects
 
         private void DrawBubble(SpriteBatch spriteBatch)
         {
-            if (this.StatusEffect.HasStatus(Status.Bubbled, this))
+            if (StatusEffect.HasStatus(Status.Bubbled, this))
             {
                 // The bubble sprite frame follows t mod 16: values 9 to 12 give frame 1, 5 to 8
                 // give frame 2, 1 to 4 give frame 3, and the rest give frame 0.
@@ -4148,7 +4148,7 @@ namespace LanneRia.GameObjects
 
         private int PotionTime = 0;
         private Color PotionColor;
-        public void PotionOutline(Color potcolor, int pottime)
+        public void PotionOutline(Color potcolor, int pottime = 30)
         {
             PotionColor = potcolor;
             PotionTime = pottime;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Diagnostics;
-using Prop;
 
 namespace LanneRia.GameObjects
 {

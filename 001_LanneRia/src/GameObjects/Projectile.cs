@@ -108,7 +108,7 @@ namespace LanneRia.GameObjects
             {
                // Only standing targets that are not this projectile, not its owner and not in
                // invincibility frames are checked.
-               if (c.stateGen == CreatureStateGen.standing && c != this && c != Master && c.invisFrames < 1)
+               if (c.stateGen == CreatureStateGen.alive && c != this && c != Master && c.invisFrames < 1)
                 {
                     bool hit = false;
                     // Only hitboxes whose Data is 2 or 4 are treated as damaging parts of the

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -776,7 +775,7 @@ namespace LanneRia.GameObjects
 					// A sub-weapon is greyed when the player already holds its maximum count.
 					// Items the player has never held (sub NULL) stay bright.
 					SubWeapon sub = GameManager.GetPlayer().GetSub(shopItems[i].item);
-					if (sub.sub != ItemEnum.NULL && sub.count >= sub.countMax)
+					if (sub.sub != ItemEnum.None && sub.count >= sub.countMax)
 						drawColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 				}
 				spriteBatch.Draw(potionstore, drawPosition, storeRectangle, drawColor);
@@ -801,7 +800,7 @@ namespace LanneRia.GameObjects
 		{
 			// Exit and NULL never show a count. Other items without a held sub-weapon also return
 			// an empty string.
-			if (itemToCheck == ItemEnum.Exit || itemToCheck == ItemEnum.NULL) return "";
+			if (itemToCheck == ItemEnum.Exit || itemToCheck == ItemEnum.None) return "";
 
 			else
 			{
@@ -814,7 +813,7 @@ namespace LanneRia.GameObjects
 
 		public bool CheckIfItemIsNotAvailable(ItemEnum itemToCheck)
 		{
-			if (itemToCheck == ItemEnum.Exit || itemToCheck == ItemEnum.NULL) return false;
+			if (itemToCheck == ItemEnum.Exit || itemToCheck == ItemEnum.None) return false;
 
 			else
 			{

@@ -95,7 +95,7 @@ namespace LanneRia.GameObjects
             }
 
 
-            if (alwaysUpdateAI || (hurt <= 0 && stun <= 0 && !SuspendMovementAndAttacks && stateGen == CreatureStateGen.normal))
+            if (alwaysUpdateAI || (hurt <= 0 && stun <= 0 && !SuspendMovementAndAttacks && stateGen == CreatureStateGen.alive))
                 UpdateAI();
 
             horizMove = HorizMove.none;
@@ -149,7 +149,7 @@ namespace LanneRia.GameObjects
         {
             if (!attackProcessor.Active)
             {
-                if (stateGen == CreatureStateGen.normal)
+                if (stateGen == CreatureStateGen.alive)
                 { 
                     Animator.SetAnimation(Animator.AnimationCache["idle"], true, false, 0, false);
                 }

@@ -1,7 +1,4 @@
 using LanneRia.Colliders;
-using LanneRia.GameObjects.AI;
-using LanneRia.Megacarts;
-using LanneRia.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
