@@ -785,11 +785,15 @@ namespace LanneRia
         #region Map
         public static void DrawMap(SpriteBatch spriteBatch)
         {
+            // In play the map shows only while revealed or fading out.
+            if (AreaMapHandler.PartlyVisible || AreaMapHandler.partlyVisible > 0)
+                AreaMapHandler.Draw(spriteBatch);
         }
         #endregion Map
 
         public static void DrawMapFull(SpriteBatch spriteBatch)
         {
+            AreaMapHandler.Draw(spriteBatch);
         }
 
     }

@@ -23,7 +23,7 @@ namespace LanneRia
 
         public static void Update()
         {
-            if (GameManager.GameState == GameStatus.pause || GameManager.GameState == GameStatus.menu || Dialogue.instance.Active)
+            if (GameManager.GameState == GameStatus.pause || GameManager.GameState == GameStatus.menu || DialogueBox.Active)
                 return;
 
             frames++;

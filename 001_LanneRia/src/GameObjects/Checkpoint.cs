@@ -66,7 +66,7 @@ namespace LanneRia.GameObjects
             // fade back in.
             EventManager.EventsAfterFadeOut += RestoreHP;
             EventManager.EventsAfterFadeIn += ShowDialogue;
-            GameManager.instance.game.StartFadeToBlack(0, 60);
+            GameManager.instance.game.StartFadeToBlack(0, 60, hasFadeIn: true);
         }
 
         public void RestoreHP()

@@ -292,9 +292,8 @@ namespace LanneRia.GameObjects
             if (RoomManager.instance.currentRoom.roomType == RoomType.boss)
             {
                 RoomManager.instance.currentRoom.bossKilled = true;
-                GameManager.BossRidgeKilled = true;
             }
-            // Set even when the room is not a boss room, unlike BossRidgeKilled above.
+            // Set even when the room is not a boss room, unlike the room's bossKilled above.
             GameManager.BossMonasteryKilled = true;
             if (!GameManager.GetPlayer().TookHitInThisRoom)
                 GameManager.BossMonasteryNoDamage = true;

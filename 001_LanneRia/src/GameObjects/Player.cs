@@ -1264,6 +1264,7 @@ namespace LanneRia.GameObjects
                 SteamManager.AchievementQueue.Add("CheatDeath");
                 return;
             }
+            GameManager.TimesDied++;
             // The fade calls Respawn once the screen is black. Fade-in and fade-out each take half
             // the death vanish time: 240 / 2 = 120 frames.
             EventManager.ClearDelayedEvents();

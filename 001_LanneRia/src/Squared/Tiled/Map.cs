@@ -211,7 +211,7 @@ namespace Squared.Tiled
         {
             // Secret walls use the object's X and Y as the top-left corner, unlike lights and
             // extras.
-            var rect = new LanneRia.Colliders.Rect(item.X, item.Y, item.Width, item.Height, 0);
+            var rect = new LanneRia.Colliders.Rect(item.X, item.Y, item.Width, item.Height, (byte)0);
             result.SecretObjects.Add(rect);
         }
         static void AddLightObject(Squared.Tiled.Object item, ref Map result, Microsoft.Xna.Framework.Content.ContentManager content)
