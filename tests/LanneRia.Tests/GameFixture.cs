@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace LanneRia.Tests
+{
+    /// <summary>
+    /// One Game1 for the whole run, started as Program starts it, from the folder that holds
+    /// Content/ and with no settings or saves, and stepped a frame at a time.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        public Game1 Game;
+
+        public GameFixture()
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Directory.Exists("Content/Data"))
+                Directory.Delete("Content/Data", true);
+            Game = new Game1();
+            Game.IsFixedTimeStep = false;
+            Game.RunOneFrame();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.Tick();
+        }
+
+        /// <summary>
+        /// Steps until the condition holds; false when it still does not after max frames.
+        /// </summary>
+        public bool RunUntil(Func<bool> condition, int max = 5000)
+        {
+            for (int i = 0; i < max && !condition(); i++)
+                Game.Tick();
+            return condition();
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<GameFixture> { }
+}
