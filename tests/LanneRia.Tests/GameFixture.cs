@@ -38,6 +38,17 @@ namespace LanneRia.Tests
             return condition();
         }
 
+        /// <summary>
+        /// From the title, slot 1, as the intro's end starts it; steps until play begins.
+        /// </summary>
+        public void StartNewGame()
+        {
+            Assert.True(RunUntil(() => Game.GameState == GameStatus.menu));
+            SaveGame.instance.SetSaveSlot(1);
+            Menu.instance.JustStartIt();
+            Assert.True(RunUntil(() => Game.GameState == GameStatus.game && Game.alpha == 0));
+        }
+
         public void Dispose()
         {
             Game.Dispose();
