@@ -43,7 +43,9 @@ namespace LanneRia.Tests
         /// </summary>
         public void StartNewGame()
         {
-            Assert.True(RunUntil(() => Game.GameState == GameStatus.menu));
+            if (Game.GameState == GameStatus.game)
+                Game.BigBadReset();
+            Assert.True(RunUntil(() => Game.GameState == GameStatus.menu && Game.alpha == 0));
             SaveGame.instance.SetSaveSlot(1);
             Menu.instance.JustStartIt();
             Assert.True(RunUntil(() => Game.GameState == GameStatus.game && Game.alpha == 0));

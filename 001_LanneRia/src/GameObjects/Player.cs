@@ -830,11 +830,13 @@ namespace LanneRia.GameObjects
             }
             if (SaveGame.instance.fileExists())
             {
-                // The speedrun data is backed up before the save is read and restored after it, so
-                // loading the save does not overwrite it.
+                // The speedrun data and the death count are kept across reading the save, so
+                // loading it does not overwrite them.
                 SpeedRun.MakeBackup();
+                int timesDied = GameManager.TimesDied;
                 SaveGame.instance.ReadData();
                 SaveGame.instance.LoadSave();
+                GameManager.TimesDied = timesDied;
                 // Syncs the UI's displayed gold with the gold value from the loaded save.
                 GameManager.GetGameUI().SetGoldTemp = GameManager.GetGold();
                 SpeedRun.LoadBackup();
