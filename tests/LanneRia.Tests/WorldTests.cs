@@ -1,0 +1,65 @@
+using System.Linq;
+using LanneRia.GameObjects;
+using Xunit;
+
+namespace LanneRia.Tests
+{
+    /// <summary>
+    /// The world as Game1's loader builds it from Content/Maps.
+    /// </summary>
+    [Collection("game")]
+    public class WorldTests
+    {
+        readonly GameFixture fixture;
+        public WorldTests(GameFixture fixture) { this.fixture = fixture; }
+
+        void Loaded()
+        {
+            Assert.True(fixture.RunUntil(() => fixture.Game.GameState != GameStatus.splash && fixture.Game.GameState != GameStatus.loading));
+        }
+
+        [Fact]
+        public void EveryRoomLoadsAndEveryDoorFindsItsPartner()
+        {
+            Loaded();
+            var rooms = RoomManager.instance.rooms;
+
+            Assert.Equal(new byte[] { 20, 35, 36, 37, 40, 53, 71 }, rooms.Select(r => r.roomID).OrderBy(id => id));
+            var doors = rooms.SelectMany(r => r.doors).ToList();
+            var doorways = rooms.SelectMany(r => r.interactableObjects.OfType<InteractableDoor>()).ToList();
+            Assert.Equal(10, doors.Count);
+            Assert.Equal(2, doorways.Count);
+            Assert.All(doors, d => Assert.True(d.initialized, d.doorName + " to room " + d.doorLeadsToRoomWithID));
+            Assert.All(doorways, d => Assert.True(d.initialized, d.doorName));
+        }
+
+        [Fact]
+        public void TheArenaCreatesEveryKindOfItsGroups()
+        {
+            Loaded();
+            var room = RoomManager.instance.getRoomWithID(37);
+            var kinds = room.roomObjects.Concat(room.extraObjects).Concat(room.interactableObjects).Select(o => o.GetType().Name).ToHashSet();
+
+            Assert.Subset(kinds, new[] { "KittyCat", "EnemyTall", "EnemyShort", "EnemyBow", "EnemyAxeThrower", "EnemySpear", "EnemySpider",
+                "EnemyEvilEye", "EnemyCreep", "EnemyBonehead", "EnemyBat", "EnemyWorm", "EnemyMageFire", "EnemyMageIce", "EnemyMagePoison",
+                "EnemyHeavy", "EnemyHeavyRed", "EnemyHeavyHammer", "EnemyBearBig", "EnemyElk", "EnemyFish", "Hazard", "Mine",
+                "BoneheadSpawner", "SiikaSpawner", "RapuSpawner", "Water", "BreakableFloor", "Lever", "MovingPlatform",
+                "InteractableObjectReset", "InteractableObjectTrigger" }.ToHashSet());
+            Assert.Single(room.interactableObjects.OfType<InteractableObjectTrigger>().Single().Ambushers);
+            Assert.NotNull(room.extraObjects.OfType<MovingPlatform>().Single().lever1);
+            Assert.Single(room.roomRain);
+            Assert.Equal(2, DreamDojo.SpawnPoints.Count);
+        }
+
+        [Fact]
+        public void TheShopRoomHasBothShopkeepersStandingOnFloor()
+        {
+            Loaded();
+            var room = RoomManager.instance.getRoomWithID(35);
+            var shops = room.interactableObjects.OfType<Shopkeeper>().Select(s => s.collider).OrderBy(c => c.getX).ToList();
+
+            Assert.Equal(new[] { (488, 1511), (1109, 1303) }, shops.Select(c => (c.getX, c.getY)));
+            Assert.All(shops, c => Assert.Contains(room.roomWorldRects, r => r.getTop == c.getBottom && r.getLeft <= c.getCenter.X && r.getRight >= c.getCenter.X));
+        }
+    }
+}
