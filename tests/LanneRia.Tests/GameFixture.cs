@@ -11,6 +11,7 @@ namespace LanneRia.Tests
     public class GameFixture : IDisposable
     {
         public Game1 Game;
+        public bool ReachedTitle;
 
         public GameFixture()
         {
@@ -20,6 +21,7 @@ namespace LanneRia.Tests
             Game = new Game1();
             Game.IsFixedTimeStep = false;
             Game.RunOneFrame();
+            ReachedTitle = RunUntil(() => Game.GameState == GameStatus.menu);
         }
 
         public void Frames(int count)

@@ -13,7 +13,7 @@ namespace LanneRia.Tests
         [Fact]
         public void StartUpReachesTheTitleMenuWithTheRoomsLoaded()
         {
-            Assert.True(fixture.RunUntil(() => fixture.Game.GameState == GameStatus.menu));
+            Assert.True(fixture.ReachedTitle);
             Assert.Equal(7, RoomManager.instance.rooms.Count);
             Assert.True(File.Exists("Content/Data/LanneRiaSettings.data"));
             Assert.True(File.Exists("Content/Data/LanneRiaKeybindings.data"));

@@ -13,15 +13,9 @@ namespace LanneRia.Tests
         readonly GameFixture fixture;
         public WorldTests(GameFixture fixture) { this.fixture = fixture; }
 
-        void Loaded()
-        {
-            Assert.True(fixture.RunUntil(() => fixture.Game.GameState != GameStatus.splash && fixture.Game.GameState != GameStatus.loading));
-        }
-
         [Fact]
         public void EveryRoomLoadsAndEveryDoorFindsItsPartner()
         {
-            Loaded();
             var rooms = RoomManager.instance.rooms;
 
             Assert.Equal(new byte[] { 20, 35, 36, 37, 40, 53, 71 }, rooms.Select(r => r.roomID).OrderBy(id => id));
@@ -36,7 +30,6 @@ namespace LanneRia.Tests
         [Fact]
         public void TheArenaCreatesEveryKindOfItsGroups()
         {
-            Loaded();
             var room = RoomManager.instance.getRoomWithID(37);
             var kinds = room.roomObjects.Concat(room.extraObjects).Concat(room.interactableObjects).Select(o => o.GetType().Name).ToHashSet();
 
@@ -54,12 +47,25 @@ namespace LanneRia.Tests
         [Fact]
         public void TheShopRoomHasBothShopkeepersStandingOnFloor()
         {
-            Loaded();
             var room = RoomManager.instance.getRoomWithID(35);
             var shops = room.interactableObjects.OfType<Shopkeeper>().Select(s => s.collider).OrderBy(c => c.getX).ToList();
 
             Assert.Equal(new[] { (488, 1511), (1109, 1303) }, shops.Select(c => (c.getX, c.getY)));
             Assert.All(shops, c => Assert.Contains(room.roomWorldRects, r => r.getTop == c.getBottom && r.getLeft <= c.getCenter.X && r.getRight >= c.getCenter.X));
+        }
+
+        [Fact]
+        public void AnOrbIsCollectedWhereTheMapPlacesIt()
+        {
+            fixture.StartNewGame();
+            var orb = RoomManager.instance.currentRoom.extraObjects.OfType<UniquePickup>().Single();
+            var player = GameManager.GetPlayer();
+            float maxHP = player.maxHP;
+
+            player.Position = orb.Position;
+            Assert.True(fixture.RunUntil(() => orb.pickedUp, 10));
+            Assert.Equal(maxHP + 1, player.maxHP);
+            DialogueBox.StopText();
         }
     }
 }

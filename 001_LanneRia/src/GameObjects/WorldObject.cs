@@ -50,7 +50,7 @@ namespace LanneRia.GameObjects
         {
             get
             {
-                return new Colliders.Rect((int)Position.X, (int)Position.Y, Width, Height, 0);
+                return new Colliders.Rect((int)Position.X, (int)Position.Y, Width, Height, (byte)0);
             }
         }
 
