@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using LanneRia;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml;
 
 namespace Squared.Tiled
@@ -27,13 +27,6 @@ namespace Squared.Tiled
         /// </summary>
         public IDictionary<int, TileAnimation> TileAnimations = new Dictionary<int, TileAnimation>();
 
-        private static int IntAttribute(XmlReader reader, string name)
-        {
-            int result;
-            int.TryParse(reader.GetAttribute(name), NumberStyles.Any, CultureInfo.InvariantCulture, out result);
-            return result;
-        }
-
         /// <summary>
         /// Loads an embedded tileset; the reader covers only the tileset element. External .tsx
         /// tilesets are not supported, since no file path is given.
@@ -42,11 +35,11 @@ namespace Squared.Tiled
         {
             var result = new Tileset();
             result.Name = reader.GetAttribute("name");
-            result.FirstTileID = IntAttribute(reader, "firstgid");
-            result.TileWidth = IntAttribute(reader, "tilewidth");
-            result.TileHeight = IntAttribute(reader, "tileheight");
-            result.Spacing = IntAttribute(reader, "spacing");
-            result.Margin = IntAttribute(reader, "margin");
+            result.FirstTileID = RNG.IntFromString(reader.GetAttribute("firstgid"));
+            result.TileWidth = RNG.IntFromString(reader.GetAttribute("tilewidth"));
+            result.TileHeight = RNG.IntFromString(reader.GetAttribute("tileheight"));
+            result.Spacing = RNG.IntFromString(reader.GetAttribute("spacing"));
+            result.Margin = RNG.IntFromString(reader.GetAttribute("margin"));
 
             int currentTile = 0;
             while (reader.Read())
@@ -57,11 +50,11 @@ namespace Squared.Tiled
                 {
                     case "image":
                         result.Image = reader.GetAttribute("source");
-                        result.ImageWidth = IntAttribute(reader, "width");
-                        result.ImageHeight = IntAttribute(reader, "height");
+                        result.ImageWidth = RNG.IntFromString(reader.GetAttribute("width"));
+                        result.ImageHeight = RNG.IntFromString(reader.GetAttribute("height"));
                         break;
                     case "tile":
-                        currentTile = IntAttribute(reader, "id");
+                        currentTile = RNG.IntFromString(reader.GetAttribute("id"));
                         break;
                     case "frame":
                         TileAnimation anim;
@@ -71,7 +64,7 @@ namespace Squared.Tiled
                             anim = new TileAnimation();
                             result.TileAnimations.Add(key, anim);
                         }
-                        anim.frames.Add(new int[] { IntAttribute(reader, "tileid"), IntAttribute(reader, "duration") });
+                        anim.frames.Add(new int[] { RNG.IntFromString(reader.GetAttribute("tileid")), RNG.IntFromString(reader.GetAttribute("duration")) });
                         break;
                 }
             }
