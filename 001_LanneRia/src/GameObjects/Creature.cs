@@ -839,6 +839,7 @@ namespace LanneRia.GameObjects
 			{
 
 				SpriteEffects spriteEffects = (facingRight == spriteOrientationRight) ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
+				float cartoonZ = MathHelper.Clamp(drawZ + 0.001f, 0, 1);
 
 				HandleFacingSprite();
 
@@ -884,25 +885,25 @@ namespace LanneRia.GameObjects
 							}
 
 							// Cartoon outline: four black copies offset 1px left, right, up and
-							// down at layer 0, drawn beneath the sprite.
+							// down, just behind the sprite's depth, so they show as its edge.
 							if(!GameManager.instance.lowQ && GameManager.CartoonLook)
 							{
 								Vector2 cartoonPos = this.spritePosition;
 								Color boarder = new Color(Color.Black, drawCol.A);
 								
 								cartoonPos.X -= 1;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.X += 2;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.X -= 1;
 
 								cartoonPos.Y -= 1;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.Y += 2;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 							}
 
 							
@@ -942,18 +943,18 @@ namespace LanneRia.GameObjects
 								Color boarder = new Color(Color.Black, drawCol.A);
 								
 								cartoonPos.X -= 1;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.X += 2;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.X -= 1;
 
 								cartoonPos.Y -= 1;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, 0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 								cartoonPos.Y += 2;
-								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects,0);
+								spriteBatch.Draw(texture, cartoonPos, new Rectangle?(this.Animator.GetTextureRectangle()), boarder, spriteRotation, spriteOrigin, spriteScale, spriteEffects, cartoonZ);
 
 							}
 
