@@ -160,7 +160,7 @@ namespace LanneRia
 			this.playing = false;
 		}
 
-		public void SetAnimation(Animation anim, bool playNow = true, bool forceNew = true, int startFrame = 0, bool debug = false)
+		public void SetAnimation(Animation anim, bool playNow = true, bool forceNew = false, int startFrame = 0, bool debug = false)
 		{
 			if(anim == null)
 			{
@@ -226,7 +226,7 @@ namespace LanneRia
 			}
 		}
 
-		public void SetAnimation(string animName, bool playNow = true, bool forceNew = true, int startFrame = 0)
+		public void SetAnimation(string animName, bool playNow = true, bool forceNew = false, int startFrame = 0)
 		{
 			Animation animation = null;
 			// An unknown name is ignored and the current animation keeps playing.

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using System.IO;
 using Xunit;
@@ -32,6 +33,21 @@ namespace LanneRia.Tests
             Assert.True(SaveGame.instance.fileExists());
             SaveGame.instance.ReadData();
             Assert.Equal(36, SaveGame.instance.data.RoomID);
+        }
+
+        [Fact]
+        public void ThePlayerStandingInTheStartRoomStepsThroughItsIdleAnimation()
+        {
+            fixture.StartNewGame();
+            var animator = GameManager.GetPlayer().Animator;
+            int highestIdleFrame = 0;
+            for (int i = 0; i < 60; i++)
+            {
+                fixture.Frames(1);
+                if (animator.currentAnim == animator.AnimationCache["idle"])
+                    highestIdleFrame = Math.Max(highestIdleFrame, animator.GetFrameIndex);
+            }
+            Assert.True(highestIdleFrame > 0);
         }
     }
 }
