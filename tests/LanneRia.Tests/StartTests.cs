@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using System.IO;
 using Xunit;
@@ -40,14 +39,7 @@ namespace LanneRia.Tests
         {
             fixture.StartNewGame();
             var animator = GameManager.GetPlayer().Animator;
-            int highestIdleFrame = 0;
-            for (int i = 0; i < 60; i++)
-            {
-                fixture.Frames(1);
-                if (animator.currentAnim == animator.AnimationCache["idle"])
-                    highestIdleFrame = Math.Max(highestIdleFrame, animator.GetFrameIndex);
-            }
-            Assert.True(highestIdleFrame > 0);
+            Assert.True(fixture.RunUntil(() => animator.currentAnim == animator.AnimationCache["idle"] && animator.GetFrameIndex > 0, 60));
         }
     }
 }
