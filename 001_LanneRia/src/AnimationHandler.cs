@@ -375,10 +375,11 @@ namespace LanneRia
 			{
 				this.subloopDur--;
 			}
-			// A queued animation takes priority over cleanAtEnd, and the return skips clearing it.
+			// A queued animation takes priority over cleanAtEnd, and it is started only once.
 			if(finished && this.nextAnim != null)
 			{
 				this.SetAnimation(this.nextAnim, true, true, 0, false);
+				this.nextAnim = null;
 				return;
 			}
 			if(finished && this.cleanAtEnd)
