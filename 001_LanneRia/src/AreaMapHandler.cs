@@ -137,6 +137,7 @@ namespace LanneRia
                 }
                 //Change current map into the map of this area
                 currentMap = AreaMapHandler.GetAreaMapWithID(areaId);
+                currentRoom = null;
                 if (currentMap != null)
                 {
                     //Go through all the rooms and find the correct room to show
@@ -446,7 +447,7 @@ namespace LanneRia
                     p += Vector2.One;
                     s -= Vector2.One * 2;
                     //Blink the color if this is the current room
-                    if (room.roomID == AreaMapHandler.currentRoom.roomID)
+                    if (AreaMapHandler.currentRoom != null && room.roomID == AreaMapHandler.currentRoom.roomID)
                     {
                         if(ticks%20 == 0)
                         {
