@@ -277,7 +277,7 @@ namespace LanneRia
                                 targetList.Add(item);
                             }
 
-                            else if (!item.immunity.Contains(attack.AtkElement))
+                            else if (!item.immunity.Contains(new_attack.AtkElement))
                                 targetList.Add(item);
                         }
                     }
@@ -291,7 +291,7 @@ namespace LanneRia
                                 targetList.Add(item);
                             }
 
-                            else if (!item.immunity.Contains(attack.AtkElement))
+                            else if (!item.immunity.Contains(new_attack.AtkElement))
                                 targetList.Add(item);
                         }
                     }
@@ -310,7 +310,7 @@ namespace LanneRia
                                     targetList.Add(item);
                                 }
 
-                                else if (!item.immunity.Contains(attack.AtkElement))
+                                else if (!item.immunity.Contains(new_attack.AtkElement))
                                     targetList.Add(item);
                             }
 
@@ -324,7 +324,7 @@ namespace LanneRia
                                     targetList.Add(item);
                                 }
 
-                                else if (!item.immunity.Contains(attack.AtkElement))
+                                else if (!item.immunity.Contains(new_attack.AtkElement))
                                     targetList.Add(item);
                             }
 
@@ -602,6 +602,7 @@ namespace LanneRia
                     // Si l'attaques est trop vielle, on la termine
                     if (frames > totalDuration)
                     {
+                        if (Grappling) UnsetGrapple(attack);
                         EndAttack(false);
                     }
                 }
