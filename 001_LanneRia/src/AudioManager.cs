@@ -49,8 +49,7 @@ namespace LanneRia
 
 		/// <summary>
 		/// Frame counter advanced once per Update call. Sound start, end and cooldown times are
-		/// counted in these frames. It only advances while a song is set, so without music, played
-		/// sounds never reach their DestroyTime.
+		/// counted in these frames. It advances whether or not a song is set.
 		/// </summary>
 		private static int t = 0;
 
@@ -537,7 +536,7 @@ namespace LanneRia
 
 				// Asking for the song already playing only updates volume, fade speed and looping.
 				// It does not restart unless restartMusic is set.
-				if (currentSong != null && currentSong == newSong && !restartMusic)
+				if (currentSong != null && currentSong == newSong && !restartMusic && MediaPlayer.State != MediaState.Stopped)
 				{
 					return;
 				}
@@ -588,7 +587,7 @@ namespace LanneRia
 				}
 				MediaPlayer.IsRepeating = looping;
 
-				if (currentSong != null && currentSong == newSong && !restartMusic)
+				if (currentSong != null && currentSong == newSong && !restartMusic && MediaPlayer.State != MediaState.Stopped)
 				{
 					return;
 				}
@@ -628,14 +627,19 @@ namespace LanneRia
 
 		public static void Update()
 		{
-			// Everything below, including frame time and environmental sounds, is skipped while no
+			// Everything below the frame time, including environmental sounds, is skipped while no
 			// song is set.
-			if (noAudioHardware || currentSong == null)
+			if (noAudioHardware)
 			{
 				return;
 			}
 
 			t += 1; // add time to audiomanager
+
+			if (currentSong == null)
+			{
+				return;
+			}
 
 			// adjust music volume for Master Music
 			if (MasterMusic > 1f)
@@ -832,10 +836,10 @@ namespace LanneRia
 
 			if (minimumdist > Resolution.getVirtualWidth * 0.2f)
 			{
-				// This uses dist from the last rain area visited, not the nearest one. The
+				// This uses the distance to the nearest rain area. The
 				// operators group as (dist / width) * 0.4, so at dist = width the volume is scaled
 				// by 1 - 1.2, which is below 0, and the loop stops.
-				float dist2 = dist / Resolution.getVirtualWidth * 0.4f;
+				float dist2 = minimumdist / Resolution.getVirtualWidth * 0.4f;
 
 				sndvol *= 1f - (dist2 * 3);
 
@@ -939,8 +943,8 @@ namespace LanneRia
 
 			// With no eyes of a kind, the 999999 sentinel distance pushes the volume below 0,
 			// which stops that loop.
-			EyeSounds(true,spawnpos_A, minimumdist_A, minimumxdist_A, dist_A);
-			EyeSounds(false, spawnpos_B, minimumdist_B, minimumxdist_B, dist_B);
+			EyeSounds(true,spawnpos_A, minimumdist_A, minimumxdist_A, minimumdist_A);
+			EyeSounds(false, spawnpos_B, minimumdist_B, minimumxdist_B, minimumdist_B);
 		}
 
 		private static void EyeSounds(bool typeA,Vector2 closestPos_A, float closestDist_A, float closestX_A, float dist_A)
@@ -1059,7 +1063,7 @@ namespace LanneRia
 
 			if (minimumdist > Resolution.getVirtualWidth * 0.2f)
 			{
-				float dist2 = dist / Resolution.getVirtualWidth * 0.4f;
+				float dist2 = minimumdist / Resolution.getVirtualWidth * 0.4f;
 
 				sndvol *= 1f - (dist2 * 3);
 
@@ -1149,7 +1153,7 @@ namespace LanneRia
 
 			if (minimumdist > Resolution.getVirtualWidth * 0.2f)
 			{
-				float dist2 = dist / Resolution.getVirtualWidth * 0.4f;
+				float dist2 = minimumdist / Resolution.getVirtualWidth * 0.4f;
 
 				// The starting level is 0.15. It is silent once dist reaches 1 / (0.4 * 2.5) = 1
 				// virtual width.
