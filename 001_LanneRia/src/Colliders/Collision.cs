@@ -1906,11 +1906,12 @@ namespace LanneRia.Colliders
                 Rect r2 = ListToCombine[i];
                 if (r != r2 && r.Data == r2.Data && r.getX == r2.getX && r.getWidth == r2.getWidth && destroyEm.Contains(r2) == false)
                 {
-                    // Vertical merging adds only 16 pixels instead of r2's height, so it assumes
-                    // r2 is one tile tall.
+                    // Vertical merging only joins an r2 that starts exactly at r's bottom, and
+                    // then adds r2's full height.
                     r.setHeight = r.getHeight + 16;
-                    if (Between(r, r2))
+                    if (Between(r, r2) && r2.getY == r.getBottom - 16)
                     {
+                        r.setHeight = r.getHeight - 16 + r2.getHeight;
                         destroyEm.Add(r2);
                     }
                     else
