@@ -39,9 +39,10 @@ namespace LanneRia.Colliders
                 bottomRight = temp;
             }
             X = (int)topLeft.X;
-            Y = (int)topLeft.Y;
+            Y = (int)Math.Min(topLeft.Y, bottomRight.Y);
             Width = (int)Math.Abs(topLeft.X - bottomRight.X);
             Height = (int)Math.Abs(topLeft.Y - bottomRight.Y);
+            Data = data;
         }
 
         public Rect(int x, int y, int width, int height, byte layer = 0)
