@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Content;
 using System.IO;
 namespace LanneRia
 {
@@ -288,6 +289,8 @@ namespace LanneRia
             }
 
             TextureCache.Clear();
+            if (gameRef != null)
+                gameRef.Content = new ContentManager(gameRef.Services, gameRef.Content.RootDirectory);
         }
 
         /// <summary>
@@ -1138,6 +1141,8 @@ namespace LanneRia
                 sfx.Dispose();
             }
             SFX.Clear();
+            if (gameRef != null)
+                gameRef.Content = new ContentManager(gameRef.Services, gameRef.Content.RootDirectory);
         }
     }
 }
