@@ -78,7 +78,7 @@ namespace LanneRia
                 case 3: SetAttackToLearn("重击", "C", "重击", GameManager.GetPlayer().heavyAttack); break;
                 case 4: SetAttackToLearn("空中重击", " C", "（空中）-重击", GameManager.GetPlayer().heavyAir); break;
                 case 5: SetAttackToLearn("重型疾奔", "WC", "（疾奔）-重击", GameManager.GetPlayer().heavyDashAtk); break;
-                case 6: SetAttackToLearn("长矛投掷", "左键", "后-前-普通攻击", GameManager.GetPlayer().spearThrow); break;
+                case 6: SetAttackToLearn("长矛投掷", "LRB", "后-前-普通攻击", GameManager.GetPlayer().spearThrow); break;
                 case 7: SetAttackToLearn("长矛冲锋", "DRB", "下-前-普通攻击", GameManager.GetPlayer().rekkaAttack); break;
                 case 8: SetAttackToLearn("捶地", " VC", "（空中）-按住-重击", GameManager.GetPlayer().groundPound); break;
                 case 9: SetAttackToLearn("上击", "DUB", "下-上-轻攻击", GameManager.GetPlayer().uppercutG); break;
