@@ -61,9 +61,9 @@ namespace LanneRia
 			this.events = new List<string[]>();
 			foreach(Rect current in f.hitboxes)
 			{
-				// Height is passed getWidth, so copied hitboxes come out square. Events are not
+				// Each hitbox is copied with its own width and height. Events are not
 				// copied.
-				this.hitboxes.Add(new Rect(current.getData, current.getX, current.getY, current.getWidth, current.getWidth, 0));
+				this.hitboxes.Add(new Rect(current.getData, current.getX, current.getY, current.getWidth, current.getHeight, 0));
 			}
 		}
 	}
