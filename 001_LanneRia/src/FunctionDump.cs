@@ -74,11 +74,11 @@ namespace LanneRia
             // would leave those tokens in the output.
             textToReplace = textToReplace.Replace("HOWTODASH", "按DASHRKEY/DASHLKEY冲刺。")
                 .Replace("JUMPKEY", PlayerInput.IsUsingGamepad ? PlayerInput.jump.PadButton.ToString() : PlayerInput.jump.Key.ToString())
-                .Replace("LIGHTKEY", PlayerInput.IsUsingGamepad ? PlayerInput.attackLight.Key.ToString() : PlayerInput.attackLight.Key.ToString())
-                .Replace("HEAVYKEY", PlayerInput.IsUsingGamepad ? PlayerInput.attackHeavy.Key.ToString() : PlayerInput.attackHeavy.Key.ToString())
-                .Replace("DASHRKEY", PlayerInput.IsUsingGamepad ? PlayerInput.dashR.Key.ToString() : PlayerInput.dashR.Key.ToString())
-                .Replace("DASHLKEY", PlayerInput.IsUsingGamepad ? PlayerInput.dashL.Key.ToString() : PlayerInput.dashL.Key.ToString())
-                .Replace("SUBKEY", PlayerInput.IsUsingGamepad ? PlayerInput.sub.Key.ToString() : PlayerInput.sub.Key.ToString())
+                .Replace("LIGHTKEY", PlayerInput.IsUsingGamepad ? PlayerInput.attackLight.PadButton.ToString() : PlayerInput.attackLight.Key.ToString())
+                .Replace("HEAVYKEY", PlayerInput.IsUsingGamepad ? PlayerInput.attackHeavy.PadButton.ToString() : PlayerInput.attackHeavy.Key.ToString())
+                .Replace("DASHRKEY", PlayerInput.IsUsingGamepad ? PlayerInput.dashR.PadButton.ToString() : PlayerInput.dashR.Key.ToString())
+                .Replace("DASHLKEY", PlayerInput.IsUsingGamepad ? PlayerInput.dashL.PadButton.ToString() : PlayerInput.dashL.Key.ToString())
+                .Replace("SUBKEY", PlayerInput.IsUsingGamepad ? PlayerInput.sub.PadButton.ToString() : PlayerInput.sub.Key.ToString())
                 .Replace("JUMPBUTTON", PlayerInput.jump.PadButton.ToString())
                 .Replace("LIGHTBUTTON", PlayerInput.attackLight.PadButton.ToString())
                 .Replace("HEAVYBUTTON", PlayerInput.attackHeavy.PadButton.ToString())
@@ -318,7 +318,7 @@ namespace LanneRia
                                 surfN = new Xna.Vector2(0, -1);
                                 break;
                             case 3:
-                                surfN = new Xna.Vector2(1, 0);
+                                surfN = new Xna.Vector2(-1, 0);
                                 break;
                             default:
                                 surfN = new Xna.Vector2(1, 0);
