@@ -200,7 +200,7 @@ namespace LanneRia.GameObjects
                     }
                     else
                     {
-                        EndPos = Position + max_len * Dir;
+                        EndPos = Position + length * Dir;
                     }
                     if (fadeout == 0)
                     {
@@ -266,7 +266,7 @@ namespace LanneRia.GameObjects
                 {
                     hit = true;
                     dist = (real_collision - Position).LengthSquared();
-                    if (dist < l)
+                    if (surfN != Vector2.Zero && dist < l)
                     {
                         l = dist;
                         this.surfaceNormal = surfN;
@@ -506,7 +506,7 @@ namespace LanneRia.GameObjects
                     }
                     Vector2 rt;
                     Vector2 sn = Vector2.Zero;
-                    if (this.RaycastAgainstRect(r, Position, EndPos, out rt, out sn))
+                    if (this.RaycastAgainstRect(r, Position, EndPos, out rt, out sn) && sn != Vector2.Zero)
                     {
                         dir = (Position - rt).Length();
                         if (dir <= length)
