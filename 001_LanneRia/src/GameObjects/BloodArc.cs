@@ -82,9 +82,8 @@ namespace LanneRia.GameObjects
 
             float peakDensity = 1;
 
-            // i is compared with peakCount even though it steps by an angle, so how many spikes
-            // are made depends on both values.
-            for (float i = 0; i < peakCount; i += peakDiv)
+            // i steps by an angle across the arc, so peakCount spikes span the arc length.
+            for (float i = 0; i < arcLength; i += peakDiv)
             {
                 floats.Clear();
                 peakDensity = 1 + RNG.GetF(-0.5f, 0.5f);
@@ -109,7 +108,7 @@ namespace LanneRia.GameObjects
                 return;
             }
             peakDiv = arcLength / peakCount;
-            for (float i = 0; i < peakCount; i += peakDiv)
+            for (float i = 0; i < arcLength; i += peakDiv)
             {
                 floats.Clear();
                 peakDensity = 3 + RNG.GetF(-0.5f, 0.5f);
