@@ -277,8 +277,8 @@ namespace LanneRia.GameObjects
                 dir.Y = MathHelper.Lerp(dir.Y, target.Y, 0.04f);
 
                 //if pointing towards the player, then increase speed, if pointing towards back of player decrease
-                float xPercent = Math.Abs(dir.X / target.X * 100);
-                float yPercent = Math.Abs(dir.Y / target.Y * 100); 
+                float xPercent = dir.X == target.X ? 100f : Math.Abs(dir.X / target.X * 100);
+                float yPercent = dir.Y == target.Y ? 100f : Math.Abs(dir.Y / target.Y * 100); 
 
                 float combinedPercent = xPercent + yPercent;
                 combinedPercent *= 0.5f;
