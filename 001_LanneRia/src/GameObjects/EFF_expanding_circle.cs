@@ -29,7 +29,7 @@ namespace LanneRia.GameObjects
         origin = texsize / 2;
       }
       rotation = rot;
-      shape = shape0;
+      shape = (shape0 == default(Vector2)) ? Vector2.One : shape0;
     }
 
     public override void Draw( SpriteBatch spriteBatch )
