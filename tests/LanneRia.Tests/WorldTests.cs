@@ -1,5 +1,6 @@
 using System.Linq;
 using LanneRia.GameObjects;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace LanneRia.Tests
@@ -42,6 +43,19 @@ namespace LanneRia.Tests
             Assert.NotNull(room.extraObjects.OfType<MovingPlatform>().Single().lever1);
             Assert.Single(room.roomRain);
             Assert.Equal(2, DreamDojo.SpawnPoints.Count);
+        }
+
+        [Fact]
+        public void APatrollingEnemyThatWalksOutThroughADoorTurnsBack()
+        {
+            fixture.StartNewGame();
+            var door = RoomManager.instance.currentRoom.doors.Single(d => d.doorType == DoorType.right).doorCollider;
+            var enemy = new EnemyTall(new Vector2(door.getRight, door.getBottom - 63), 32, 63);
+            enemy.SetupAI(BaseAI.patrol);
+            GameManager.AddExtraObject(enemy);
+
+            Assert.True(fixture.RunUntil(() => !enemy.facingRight, 60));
+            enemy.Remove = true;
         }
 
         [Fact]

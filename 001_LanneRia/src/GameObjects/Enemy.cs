@@ -308,9 +308,15 @@ namespace LanneRia.GameObjects
 		public void ForceTurn()
 		{
 			if (horizMove == HorizMove.left)
+			{
 				horizMove = HorizMove.right;
+				facingRight = true;
+			}
 			else if (horizMove == HorizMove.right)
+			{
 				horizMove = HorizMove.left;
+				facingRight = false;
+			}
 			turncooldown = 0;
 			inSamePos = 0;
 		}
