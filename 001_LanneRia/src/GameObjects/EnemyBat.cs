@@ -454,12 +454,12 @@ namespace LanneRia.GameObjects
                     // Speed grows as the current heading matches the target. For example, dir.X
                     // 0.2 against newdir.X 0.8 gives 25, and the average is capped at 1, so accel
                     // quickly reaches 5. When a newdir component is 0, the division gives infinity
-                    // or NaN; NaN fails the cap test and is kept as accel.
+                    // or NaN; NaN is treated like a full match and capped to 1.
                     float xdiff = Math.Abs((dir.X / newdir.X) * 100);
                     float ydiff = Math.Abs((dir.Y / newdir.Y) * 100);
                     float average = xdiff + ydiff;
                     average *= 0.5f;
-                    if(average > 1) average = 1;
+                    if(average > 1 || float.IsNaN(average)) average = 1;
                     accel = 5 * average;
 
 
