@@ -94,7 +94,7 @@ namespace LanneRia.GameObjects
 
                 hiding.EnemyPush = new Vector2(0f, 0f);
                 hiding.LockStart = 0;
-                shooting.LockEnd = shooting.GetAnimation().GetDuration();
+                hiding.LockEnd = hiding.GetAnimation().GetDuration();
                 hiding.WhiffStun = 0;
                 hiding.CharPush = 0f;
                 hiding.AtkHeight = AttackHeight.None;
