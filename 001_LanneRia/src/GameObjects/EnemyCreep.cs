@@ -268,7 +268,7 @@ namespace LanneRia.GameObjects
             if(Collision.Between(worldCollider, Player.worldCollider))
             {
                 touchtime++;
-                if(touchtime > 2)
+                if(touchtime > 2 && hurt <= 0 && HP > 0)
                     SetAttack();
             }
             else
