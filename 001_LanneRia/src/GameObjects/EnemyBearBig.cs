@@ -505,7 +505,7 @@ namespace LanneRia.GameObjects
                 // The attack cooldown is reset with ±6 frames of jitter while any attack is set.
                 this.timeBetweenAttacksTimer = this.timeBetweenAttacks + RNG.GetI(-6, 6);
             }
-            if (attackProcessor.Active || attackProcessor.attack == null)
+            if (!attackProcessor.Active || attackProcessor.attack == null)
             {
                 stateFight = CreatureStateFight.none;
             }

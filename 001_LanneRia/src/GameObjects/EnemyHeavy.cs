@@ -276,9 +276,9 @@ namespace LanneRia.GameObjects
                 // spread either way.
                 timeBetweenAttacksTimer = timeBetweenAttacks + RNG.GetI(-6, 6);
             }
-            // The fight state goes back to none both while the attack runs and once it is gone.
-            // The attack state set above lasts only until this check.
-            if (attackProcessor.Active || attackProcessor.attack == null)
+            // The fight state goes back to none once the attack stops running or is gone.
+            // The attack state set above lasts while the attack runs.
+            if (!attackProcessor.Active || attackProcessor.attack == null)
                 stateFight = CreatureStateFight.none;
 
             ProcessAttacks();

@@ -249,7 +249,7 @@ namespace LanneRia.GameObjects
                 }
                 timeBetweenAttacksTimer = timeBetweenAttacks + RNG.GetI(-6, 6);
             }
-            if (attackProcessor.Active || attackProcessor.attack == null)
+            if (!attackProcessor.Active || attackProcessor.attack == null)
                 stateFight = CreatureStateFight.none;
 
             ProcessAttacks();

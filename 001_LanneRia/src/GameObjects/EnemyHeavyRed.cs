@@ -352,7 +352,7 @@ namespace LanneRia.GameObjects
                 // jitter either way.
                 timeBetweenAttacksTimer = timeBetweenAttacks + RNG.GetI(-6, 6);
             }
-            if(attackProcessor.Active || attackProcessor.attack == null)
+            if(!attackProcessor.Active || attackProcessor.attack == null)
             {
                 stateFight = CreatureStateFight.none;
             }
