@@ -587,7 +587,10 @@ namespace LanneRia.GameObjects
                     if (Colliders.Collision.CollisionWithGround(c.worldCollider, Vector2.Zero))
                     {
                         //then crush
-                        DealDamage(c, 0, 1, 4);
+                        if (c.invisFrames <= 0)
+                        {
+                            DealDamage(c, 0, 1, 4);
+                        }
 
                         if (c.worldCollider.getCenter.Y >= collider.getCenter.Y)
                         {
