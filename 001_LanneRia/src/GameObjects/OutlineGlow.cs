@@ -48,7 +48,7 @@ namespace LanneRia.GameObjects {
             byte alphaPulsingMax_ = 255, byte alphaPulsingMin_ = 0) {
 
             master = master_;
-            glowTexture = master.texture;
+            glowTexture = master != null ? master.texture : null;
             glowColor = glowColor_;
             // The stored fixed alpha and the color's own alpha both take the argument; with
             // pulsing on, the color alpha is then forced to 0 below.
@@ -102,6 +102,7 @@ namespace LanneRia.GameObjects {
             alphaPulsingMax = alphaPulsingMax_;
             alphaPulsingMin = alphaPulsingMin_;
             doOutlineGlow = false;
+            alreadyEnabled = false;
             changingColor = false;
             growing = true;
 
