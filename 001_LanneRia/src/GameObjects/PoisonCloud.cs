@@ -251,7 +251,7 @@ namespace LanneRia.GameObjects
 
                 // After averaging, the value is capped at 1, so speed never goes above 1.5. For
                 // example, ratios of 0.4% and 1.2% average to 0.8%, and speed becomes 1.2.
-                if (pretot > 1f)
+                if (pretot > 1f || float.IsNaN(pretot))
                     pretot = 1f;
 
                 speed = (1.5f) * pretot;
