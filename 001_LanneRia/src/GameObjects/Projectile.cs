@@ -138,7 +138,7 @@ namespace LanneRia.GameObjects
                                     }
                                     else //there projectile actually hits player
                                     {
-                                        c.TakeDamage(.5f, facingRight, AFlag.empty);
+                                        c.TakeDamage(Damage, facingRight, AFlag.empty);
                                     }
                                     // With PhaseThrough set, Destroy does nothing, so the
                                     // projectile can keep hitting the same or other targets on
@@ -153,7 +153,7 @@ namespace LanneRia.GameObjects
                     if (!hit && Collision.Between(worldCollider, c.worldCollider))
                     {
                         ParticlesHitEnemy();
-                        c.TakeDamage(1f, facingRight, AFlag.empty);
+                        c.TakeDamage(Damage, facingRight, AFlag.empty);
                         Destroy(PhaseThrough);
                     }
                 }
