@@ -108,8 +108,8 @@ namespace LanneRia.GameObjects {
 			}
 			
 			
-			// Non-looping animations hold past end; forward play never goes beyond end, so
-			// Finished is reached only by SetFrame or manual changes.
+			// Non-looping animations hold past end; Animate also sets Finished and holds the
+			// last shown frame when play runs out in either direction.
 			if(cFrame > end && !loop) {
 				Finished = true;
 				return;
@@ -129,17 +129,25 @@ namespace LanneRia.GameObjects {
 							if(row > endRow) row = startRow;
 						}
 					}
+					else if(cFrame >= end) {
+						cFrame--;
+						Finished = true;
+					}
 				}
 				else {
 					cFrame--;
 					if(cFrame < 0 && loop) {
-						// Going backward, end itself is shown after wrapping.
-						cFrame = end;
+						// Going backward, end itself is shown after wrapping, capped at the last frame.
+						cFrame = end < n ? end : n - 1;
 						
 						if(endRow >= 0) {
 							row--;
 							if(row < startRow) row = endRow;
 						}
+					}
+					else if(cFrame < 0) {
+						cFrame = 0;
+						Finished = true;
 					}
 				}
                 tLeft = delay;
