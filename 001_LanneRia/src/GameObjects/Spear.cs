@@ -189,9 +189,10 @@ namespace LanneRia.GameObjects
                 doAfterImage = false;
                 if (!playerIsStandingOnThis)
                 {
-                    // The player is counted as standing only when grounded and with their bottom
-                    // within 6 pixels of the spear's top.
-                    if(GameManager.GetPlayer().collisions.airTime <= 0 && Math.Abs(GameManager.GetPlayer().worldCollider.getBottom - worldCollider.getTop) <= 6)
+                    // The player is counted as standing only when grounded, overlapping the spear
+                    // horizontally, and with their bottom within 6 pixels of the spear's top.
+                    if(GameManager.GetPlayer().collisions.airTime <= 0 && Math.Abs(GameManager.GetPlayer().worldCollider.getBottom - worldCollider.getTop) <= 6
+                        && GameManager.GetPlayer().worldCollider.getRight > worldCollider.getLeft && GameManager.GetPlayer().worldCollider.getLeft < worldCollider.getRight)
                     {
                         playerIsStandingOnThis = true;
                         AudioManager.PlaySound("SpearDissolve", RNG.GetF(0.9f, 1f), RNG.GetF(-0.15f, 0.15f));
