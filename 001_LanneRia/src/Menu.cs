@@ -1454,7 +1454,7 @@ namespace LanneRia
                             {
                                 bool newGamePlus = false;
                                 SaveGame.instance.ReadData();
-                                if (SaveGame.instance.data.BossData.Count >= 3)
+                                if (SaveGame.instance.data.BossData.Count >= 4)
                                 {
                                     if (SaveGame.instance.data.BossData[3]) newGamePlus = true;
                                 }
