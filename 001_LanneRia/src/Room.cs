@@ -675,7 +675,8 @@ namespace LanneRia {
                 DrawLayer(spriteBatch, culler, "background2");
                 DrawLayer(spriteBatch, culler, "background1");
                 DrawLayer(spriteBatch, culler, "background0");
-                DrawLayer(spriteBatch, culler, "backgroundsecret");
+                if (roomType != RoomType.boss || !bossKilled)
+                    spriteBatch.Draw(backgroundsecret, Vector2.Zero, new Color(Color.White, SecretAlpha));
             }
             else
             {
