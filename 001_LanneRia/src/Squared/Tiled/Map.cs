@@ -66,6 +66,8 @@ namespace Squared.Tiled
 
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.CloseInput = true;
+            settings.DtdProcessing = DtdProcessing.Parse;
+            settings.XmlResolver = null;
 
             result.LightObjects = new List<MapTexture>();
             result.BackgroundObjects = new List<MapTexture>();
