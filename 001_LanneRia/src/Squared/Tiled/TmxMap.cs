@@ -335,7 +335,7 @@ namespace Squared.Tiled {
 					info.Rect    = rect;
 					
 					TileAnimation anim;
-					if (tilesets[j].TileAnimations.TryGetValue(tilesets[j].FirstTileID + (i - 1), out anim))
+					if (tilesets[j].TileAnimations.TryGetValue(i, out anim))
 						info.Anim = anim;
 					else
 						info.Anim = null;
