@@ -234,7 +234,7 @@ namespace LanneRia
         {
             vec = v1s;
 
-            float RENAMED_EPSILON = 0.0000001f;
+            float epsilon = 0.0000001f;
             Xna.Vector2 v1v2 = v1e - v1s;
             Xna.Vector2 v2v2 = v2e - v2s;
             Xna.Vector2 B2A2 = v2s - v1s;
@@ -242,7 +242,7 @@ namespace LanneRia
             float v1xv2 = CrossProduct(v1v2, v2v2);
             float B2A2xB1B2 = CrossProduct(B2A2, v1v2);
 
-            if (System.Math.Abs(v1xv2) <= RENAMED_EPSILON && System.Math.Abs(v1xv2) > RENAMED_EPSILON)
+            if (System.Math.Abs(v1xv2) <= epsilon && System.Math.Abs(v1xv2) > epsilon)
                 return false;
             else
             {
@@ -252,7 +252,7 @@ namespace LanneRia
                 // zero and no hit is reported. t2 is the crossing as a fraction of the first
                 // segment and t3 of the second. Both must lie in [0, 1], so touching an endpoint
                 // counts.
-                if (System.Math.Abs(v1xv2) > RENAMED_EPSILON && 0.0f <= t2 && t2 <= 1.0f && 0.0f <= t3 && t3 <= 1.0f)
+                if (System.Math.Abs(v1xv2) > epsilon && 0.0f <= t2 && t2 <= 1.0f && 0.0f <= t3 && t3 <= 1.0f)
                 {
                     vec = v1s + t2 * v1v2;
                     return true;
