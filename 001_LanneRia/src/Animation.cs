@@ -82,8 +82,7 @@ namespace LanneRia
 
 		public static Animation Load(string filename, string pathtofile = "Content//")
 		{
-			var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-			culture = System.Globalization.CultureInfo.InvariantCulture;
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
 			string path = pathtofile + filename;
 			string lastTxName = "";
 			Animation animation = new Animation("");

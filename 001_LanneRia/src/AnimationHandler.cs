@@ -415,8 +415,7 @@ namespace LanneRia
 		public bool FireEvent(string name, string arg)
 		{
 			int value = 0;
-			var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-			culture = System.Globalization.CultureInfo.InvariantCulture;
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
 			// A failed parse leaves value at 0. Arguments that are not numbers, such as sound
 			// names, are then passed through as strings.
 			int.TryParse(arg, System.Globalization.NumberStyles.Any, culture, out value);

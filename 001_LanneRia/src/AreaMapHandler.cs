@@ -276,8 +276,7 @@ namespace LanneRia
                 //Keep track of rooms
                 int roomCounter = 0;
                 int value = 0, roomID = 0, x = 0, y = 0, w = 0, h = 0;
-                CultureInfo cultureInfo = (CultureInfo)CultureInfo.CurrentCulture.Clone();
-                cultureInfo = CultureInfo.InvariantCulture;
+                CultureInfo cultureInfo = CultureInfo.InvariantCulture;
                 //Find correct area ID based on the file name
                 byte areaID = RNG.ByteFromString(FunctionDump.RemoveLetters(path));
 #if DEBUG

@@ -118,7 +118,6 @@ namespace LanneRia
             // The invariant culture is set as the default for threads that have not chosen their
             // own. Number formatting and parsing, such as the map property floats, then use '.' as
             // the decimal separator whatever the player's system locale is.
-            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
             CultureInfo newCulture = CultureInfo.InvariantCulture;
 
             CultureInfo.DefaultThreadCurrentCulture = newCulture;

@@ -82,8 +82,7 @@ namespace LanneRia
         public static float FloatFromString(string floatFromString)
         {
             double neg = -1;
-            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-            culture = System.Globalization.CultureInfo.InvariantCulture;
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
 
             // Each culture is tried in turn; the first successful parse wins. Because a failed
             // TryParse sets neg to 0, the -1 below is what signals failure.
@@ -108,8 +107,7 @@ namespace LanneRia
         public static byte ByteFromString(string byteFromString)
         {
             int neg = -1;
-            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-            culture = System.Globalization.CultureInfo.InvariantCulture;
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
 
             // On failure TryParse leaves neg at 0, so an unreadable string gives byte 0.
             int.TryParse(byteFromString, System.Globalization.NumberStyles.Any, culture, out neg);
@@ -131,8 +129,7 @@ namespace LanneRia
         public static int IntFromString(string byteFromString, int defaultReturn = 0)
         {
             int neg = -1;
-            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-            culture = System.Globalization.CultureInfo.InvariantCulture;
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
             // Only a successful parse is returned; every other input gives defaultReturn.
             bool gotOne = int.TryParse(byteFromString, System.Globalization.NumberStyles.Any, culture, out neg);
             if (gotOne) { return neg; }

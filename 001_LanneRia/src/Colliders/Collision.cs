@@ -1956,10 +1956,9 @@ namespace LanneRia.Colliders
             int num5 = num2;
             int num6 = num2;
             int num7 = num2;
-            CultureInfo cultureInfo = (CultureInfo)CultureInfo.CurrentCulture.Clone();
             // Parsing always uses the invariant culture, so map files read the same regardless of
-            // the machine's locale; the cloned current culture is discarded.
-            cultureInfo = CultureInfo.InvariantCulture;
+            // the machine's locale.
+            CultureInfo cultureInfo = CultureInfo.InvariantCulture;
             foreach (XElement xelement in descendants)
             {
                 foreach (XAttribute xattribute in xelement.Attributes())

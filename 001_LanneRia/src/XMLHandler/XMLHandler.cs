@@ -12,7 +12,6 @@ namespace XMLHandler
     {
         public static void SaveData(Object IClass, string filename)
         {
-            System.Globalization.CultureInfo _orginalCultureInfo = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
             System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
             // These set the process-wide default culture for threads to invariant, so numbers
             // serialize the same on any locale; the setting is not put back afterwards.
@@ -56,7 +55,6 @@ namespace XMLHandler
             if (!File.Exists(filename))
                 return default(T);
             T Obj;
-            System.Globalization.CultureInfo _orginalCultureInfo = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
             System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = ci;
             System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = ci;

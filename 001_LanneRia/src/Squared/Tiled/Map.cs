@@ -75,7 +75,7 @@ namespace Squared.Tiled
             result.HiddenObjects = new List<MapTexture>();
             result.SecretObjects = new List<LanneRia.Colliders.Rect>();
 
-            var culture = (CultureInfo)CultureInfo.CurrentCulture.Clone(); culture = CultureInfo.InvariantCulture;
+            var culture = CultureInfo.InvariantCulture;
 
             using (var STREAM = File.OpenText(filename))
             using (XmlReader reader = XmlReader.Create(STREAM, settings))

@@ -61,7 +61,7 @@ namespace Squared.Tiled
             /*I need to so this because I don't know beforehand what localization the end user will be using
              * TryParse() is finnicky unless you make sure everything is perfect
              */
-            var culture = (CultureInfo)CultureInfo.CurrentCulture.Clone(); culture = CultureInfo.InvariantCulture;
+            var culture = CultureInfo.InvariantCulture;
             if (!double.TryParse(floatFromString, NumberStyles.Any, culture, out result) &&
                 !double.TryParse(floatFromString, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out result) &&
                 !double.TryParse(floatFromString, NumberStyles.Any, CultureInfo.InvariantCulture, out result) &&

@@ -85,8 +85,7 @@ namespace Squared.Tiled {
 		/// </summary>
 		internal static Layer Load (XmlReader reader, string fileName)
 		{
-			CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();
-        		ci = CultureInfo.InvariantCulture;
+			CultureInfo ci = CultureInfo.InvariantCulture;
 				
 			Layer result = new Layer();
 			if (reader.GetAttribute("name") != null)
