@@ -1144,40 +1144,40 @@ namespace LanneRia.Colliders
 
         private static bool GroundSlopeT(Creature creature, Rect slopeRect)
         {
-            bool flag = GetSlopeFlip(slopeRect.Data);
+            bool flipped = GetSlopeFlip(slopeRect.Data);
             // For two- and three-tile slopes, the baseline is the middle or a third of the rect
             // instead of the bottom, because each tile covers only part of the total rise.
-            int num = GetSlopeOffset(ref slopeRect);
-            float num2 = GetSlopeAdjust(slopeRect.Data);
-            int num3 = slopeRect.getWidth;
+            int offset = GetSlopeOffset(ref slopeRect);
+            float risePerPixel = GetSlopeAdjust(slopeRect.Data);
+            int width = slopeRect.getWidth;
             // Fraction across the slope, from 0 to 1, measured at the leading foot: the right edge
             // for rising slopes, the left edge for flipped ones. It is clamped so a creature
             // hanging past either end uses the end height.
-            float num4 = ((!flag ? creature.worldCollider.getRight : creature.worldCollider.getLeft) - slopeRect.getLeft) / (float)num3;
-            if (num4 > 1f)
+            float fraction = ((!flipped ? creature.worldCollider.getRight : creature.worldCollider.getLeft) - slopeRect.getLeft) / (float)width;
+            if (fraction > 1f)
             {
-                num4 = 1f;
+                fraction = 1f;
             }
-            else if (num4 < 0f)
+            else if (fraction < 0f)
             {
-                num4 = 0f;
+                fraction = 0f;
             }
-            if (flag == true)
+            if (flipped == true)
             {
-                num4 = 1f - num4;
+                fraction = 1f - fraction;
             }
-            int num5 = num - creature.worldCollider.getHeight;
+            int top = offset - creature.worldCollider.getHeight;
             // Surface height above the slope offset line equals fraction times width times rise
             // per pixel. For example, a 32-wide half-rise slope (adjust 0.5) at fraction 0.5 rises
             // (int)(0.5*32*0.5)-1 = 7, so the top is placed 7 pixels above offset minus height.
-            int num6 = (int)(num4 * num3 * num2) - 1;
-            num5 -= num6;
+            int rise = (int)(fraction * width * risePerPixel) - 1;
+            top -= rise;
 
             // The creature is only snapped up onto the surface when it is at or below it. A
             // creature above the slope keeps its position and the method returns false.
-            if (creature.worldCollider.getTop >= num5)
+            if (creature.worldCollider.getTop >= top)
             {
-                creature.Position.Y = num5;
+                creature.Position.Y = top;
                 return true;
             }
             return false;
@@ -1185,43 +1185,43 @@ namespace LanneRia.Colliders
 
         private static void CeilingSlopeT(Creature creature, Rect slopeRect)
         {
-            bool flag = GetSlopeFlip(slopeRect.Data);
-            int num = slopeRect.getWidth;
-            float num2 = ((!flag ? creature.worldCollider.getRight : creature.worldCollider.getLeft) - slopeRect.getLeft) / (float)num;
-            if (num2 > 1f)
+            bool flipped = GetSlopeFlip(slopeRect.Data);
+            int width = slopeRect.getWidth;
+            float fraction = ((!flipped ? creature.worldCollider.getRight : creature.worldCollider.getLeft) - slopeRect.getLeft) / (float)width;
+            if (fraction > 1f)
             {
-                num2 = 1f;
+                fraction = 1f;
             }
-            else if (num2 < 0f)
+            else if (fraction < 0f)
             {
-                num2 = 0f;
+                fraction = 0f;
             }
-            if (flag == true)
+            if (flipped == true)
             {
-                num2 = 1f - num2;
+                fraction = 1f - fraction;
             }
-            int num3 = slopeRect.getTop;
-            num3 += (int)CeilingSlopeAdjust(slopeRect.Data, num2, num);
+            int ceiling = slopeRect.getTop;
+            ceiling += (int)CeilingSlopeAdjust(slopeRect.Data, fraction, width);
             // A creature whose top is within a pixel of the slope rect's top is pushed down to the
             // ceiling line. Otherwise it is coming in from the side and is ejected horizontally to
             // whichever side the fraction and velocity favour.
             if (creature.Position.Y + 1f >= slopeRect.Pos.Y)
             {
-                if (creature.Position.Y <= num3)
+                if (creature.Position.Y <= ceiling)
                 {
-                    creature.Position.Y = (float)num3;
+                    creature.Position.Y = ceiling;
                     return;
                 }
                 return;
             }
             else
             {
-                if (!flag)
+                if (!flipped)
                 {
-                    creature.Position.X = ((num2 > 0.5f && creature.Velocity.X < 0f) ? slopeRect.getRight : (slopeRect.getLeft - creature.worldCollider.getWidth));
+                    creature.Position.X = ((fraction > 0.5f && creature.Velocity.X < 0f) ? slopeRect.getRight : (slopeRect.getLeft - creature.worldCollider.getWidth));
                     return;
                 }
-                creature.Position.X = ((num2 > 0.5f && creature.Velocity.X > 0f) ? (slopeRect.getLeft - creature.worldCollider.getWidth) : slopeRect.getRight);
+                creature.Position.X = ((fraction > 0.5f && creature.Velocity.X > 0f) ? (slopeRect.getLeft - creature.worldCollider.getWidth) : slopeRect.getRight);
                 return;
             }
         }
@@ -1361,27 +1361,27 @@ namespace LanneRia.Colliders
 
         private static bool GroundSlopeTCol(Rect groundRect, Rect slopeRect)
         {
-            bool flag = GetSlopeFlip(slopeRect.Data);
-            int num = GetSlopeOffset(ref slopeRect);
-            float num2 = GetSlopeAdjust(slopeRect.Data);
+            bool flipped = GetSlopeFlip(slopeRect.Data);
+            int offset = GetSlopeOffset(ref slopeRect);
+            float risePerPixel = GetSlopeAdjust(slopeRect.Data);
             int width = slopeRect.getWidth;
-            float num3 = ((!flag ? groundRect.getRight : groundRect.getLeft) - slopeRect.getLeft) / (float)width;
-            if (num3 > 1f)
+            float fraction = ((!flipped ? groundRect.getRight : groundRect.getLeft) - slopeRect.getLeft) / (float)width;
+            if (fraction > 1f)
             {
-                num3 = 1f;
+                fraction = 1f;
             }
-            else if (num3 < 0f)
+            else if (fraction < 0f)
             {
-                num3 = 0f;
+                fraction = 0f;
             }
-            if (flag)
+            if (flipped)
             {
-                num3 = 1f - num3;
+                fraction = 1f - fraction;
             }
-            int num4 = num - groundRect.getHeight;
-            num4 -= (int)(num3 * width * num2) - 1;
+            int top = offset - groundRect.getHeight;
+            top -= (int)(fraction * width * risePerPixel) - 1;
 
-            if (groundRect.getTop >= num4)
+            if (groundRect.getTop >= top)
             {
                 return true;
             }
@@ -1390,24 +1390,24 @@ namespace LanneRia.Colliders
 
         private static bool CeilingSlopeTCol(Rect groundRect, Rect slopeRect)
         {
-            bool flag = GetSlopeFlip(slopeRect.Data);
+            bool flipped = GetSlopeFlip(slopeRect.Data);
             int width = slopeRect.getWidth;
-            float num = ((!flag ? groundRect.getRight : groundRect.getLeft) - slopeRect.getLeft) / (float)width;
-            if (num > 1f)
+            float fraction = ((!flipped ? groundRect.getRight : groundRect.getLeft) - slopeRect.getLeft) / (float)width;
+            if (fraction > 1f)
             {
-                num = 1f;
+                fraction = 1f;
             }
-            else if (num < 0f)
+            else if (fraction < 0f)
             {
-                num = 0f;
+                fraction = 0f;
             }
-            if (flag)
+            if (flipped)
             {
-                num = 1f - num;
+                fraction = 1f - fraction;
             }
-            int num2 = slopeRect.getTop;
-            num2 += (int)CeilingSlopeAdjust(slopeRect.Data, num, width);
-            if (groundRect.Pos.Y <= num2)
+            int ceiling = slopeRect.getTop;
+            ceiling += (int)CeilingSlopeAdjust(slopeRect.Data, fraction, width);
+            if (groundRect.Pos.Y <= ceiling)
             {
                 return true;
             }
@@ -1946,16 +1946,14 @@ namespace LanneRia.Colliders
         public static void ReadRects(string filePath, ref List<Rect> rek, ref List<Rect> rek2)
         {
             XDocument load = XDocument.Load(filePath);
-            List<Rect> list = new List<Rect>();
-            List<Rect> list2 = new List<Rect>();
+            List<Rect> solidRects = new List<Rect>();
+            List<Rect> slopeRects = new List<Rect>();
             IEnumerable<XElement> descendants = load.Descendants("r");
-            int num = 0;
-            int num2 = 0;
-            int num3 = num2;
-            int num4 = num2;
-            int num5 = num2;
-            int num6 = num2;
-            int num7 = num2;
+            int data = 0;
+            int x = 0;
+            int width = 0;
+            int height = 0;
+            int y = 0;
             // Parsing always uses the invariant culture, so map files read the same regardless of
             // the machine's locale.
             CultureInfo cultureInfo = CultureInfo.InvariantCulture;
@@ -1963,57 +1961,56 @@ namespace LanneRia.Colliders
             {
                 foreach (XAttribute xattribute in xelement.Attributes())
                 {
-                    num++;
-                    int num8 = 0;
-                    if (int.TryParse(xattribute.Value, NumberStyles.Any, cultureInfo, out num8))
+                    int value = 0;
+                    if (int.TryParse(xattribute.Value, NumberStyles.Any, cultureInfo, out value))
                     {
                         string s = xattribute.Name.ToString();
                         switch (s)
                         {
                             case "w":
-                                num5 = num8;
+                                width = value;
                                 break;
                             case "h":
-                                num6 = num8;
+                                height = value;
                                 break;
                             default:
                                 switch (s)
                                 {
                                     case "d":
-                                        num3 = num8;
+                                        data = value;
                                         break;
                                     case "x":
-                                        num4 = num8;
+                                        x = value;
                                         break;
                                     case "y":
-                                        num7 = num8;
+                                        y = value;
                                         break;
                                 }
                                 break;
                         }
                     }
                 }
-                // Data values 2-13 and 19-30 are slope tiles and go to the slope list; everything
-                // else, including any value that failed to parse, goes to the solid/platform list.
+                // Data values 2-13 and 19-30 are slope tiles and go to the slope solidRects; everything
+                // else, including any value that failed to parse, goes to the solid/platform solidRects.
                 // Attributes persist between elements, so an "r" missing an attribute inherits the
                 // previous element's value.
-                if ((num3 >= 2 && num3 <= 13) || (num3 >= 19 && num3 <= 30))
+                if ((data >= 2 && data <= 13) || (data >= 19 && data <= 30))
                 {
-                    list2.Add(new Rect(num3, num4, num7, num5, num6));
+                    slopeRects.Add(new Rect(data, x, y, width, height));
                 }
                 else
                 {
-                    list.Add(new Rect(num3, num4, num7, num5, num6));
+                    solidRects.Add(new Rect(data, x, y, width, height));
                 }
             }
             // The caller's lists are only replaced after the whole file has parsed, so a load
             // exception leaves them untouched.
             rek.Clear();
-            rek.AddRange(list);
-            list.Clear();
+            rek.AddRange(solidRects);
+            solidRects.Clear();
             rek2.Clear();
-            rek2.AddRange(list2);
-            list2.Clear();
+            rek2.AddRange(slopeRects);
+            slopeRects.Clear();
         }
 
         public static void WriteRects(string filepath, List<Rect> rek, List<Rect> rek2)
