@@ -49,28 +49,28 @@ namespace LanneRia.Colliders
             {
                 for (int i = 0; i < possiblyCollidingCreatures.Count; i++)
                 {
-                    Creature creature2 = possiblyCollidingCreatures[i];
+                    Creature other = possiblyCollidingCreatures[i];
                     bool evaluate = true;
                     // Evaluation order matters. Non-piercable creatures override
                     // ignoreCreaturePushing, but after that same-type pairs, pairs without a
                     // player, NoClip and dead creatures are always excluded.
-                    if (creature2.ignoreCreaturePushing || creature.ignoreCreaturePushing)
+                    if (other.ignoreCreaturePushing || creature.ignoreCreaturePushing)
                     {
                         evaluate = false;
                     }
-                    if (creature2.CanBePierced == false || creature.CanBePierced == false)
+                    if (other.CanBePierced == false || creature.CanBePierced == false)
                     {
                         evaluate = true;
                     }
-                    if (creature2.type == creature.type || (creature2.type != CreatureType.player && creature.type != CreatureType.player))
+                    if (other.type == creature.type || (other.type != CreatureType.player && creature.type != CreatureType.player))
                     {
                         evaluate = false;
                     }
-                    else if (creature.NoClip || creature2.NoClip)
+                    else if (creature.NoClip || other.NoClip)
                     {
                         evaluate = false;
                     }
-                    if (creature2.HP <= 0 || creature.HP <= 0)
+                    if (other.HP <= 0 || creature.HP <= 0)
                     {
                         evaluate = false;
                     }
@@ -79,16 +79,16 @@ namespace LanneRia.Colliders
                         // The heavier creature moves the lighter one. At equal weight the mover is
                         // placed beside the other only if a rect 2 pixels wider on each side is
                         // free, and its horizontal velocity is zeroed either way.
-                        if (creature.Weight > creature2.Weight)
+                        if (creature.Weight > other.Weight)
                         {
-                            if (Pushing(creature2, creature))
+                            if (Pushing(other, creature))
                             {
                                 return true;
                             }
                         }
-                        else if (creature.Weight < creature2.Weight)
+                        else if (creature.Weight < other.Weight)
                         {
-                            if (Pushing(creature, creature2))
+                            if (Pushing(creature, other))
                             {
                                 return true;
                             }
@@ -100,21 +100,21 @@ namespace LanneRia.Colliders
                             rect.setWidth = rect.getWidth + 4;
                             if (HasRoomForRect(rect, default(Vector2), false, false))
                             {
-                                if (creature.worldCollider.getCenter.X < creature2.worldCollider.getCenter.X)
+                                if (creature.worldCollider.getCenter.X < other.worldCollider.getCenter.X)
                                 {
-                                    creature.Position.X = creature2.worldCollider.getLeft - creature.worldCollider.getWidth;
+                                    creature.Position.X = other.worldCollider.getLeft - creature.worldCollider.getWidth;
                                 }
                                 else
                                 {
-                                    creature.Position.X = creature2.worldCollider.getRight;
+                                    creature.Position.X = other.worldCollider.getRight;
                                 }
                             }
                             creature.Velocity.X = 0.0f;
                         }
                         creature.Position = WhereCanIGetTo(creature);
                         HandleSlopes(creature);
-                        creature2.Position = WhereCanIGetTo(creature2);
-                        HandleSlopes(creature2);
+                        other.Position = WhereCanIGetTo(other);
+                        HandleSlopes(other);
                         result = true;
                     }
                 }
@@ -350,17 +350,17 @@ namespace LanneRia.Colliders
         private static Vector2 WhereCanIGetTo(Creature creature)
         {
             Vector2 pos = creature.oldPosition;
-            Vector2 vector2 = creature.Position;
+            Vector2 target = creature.Position;
             Rect rect = creature.worldCollider;
             Vector2 velocity = creature.Velocity;
-            Vector2 change2 = (vector2 - pos);
+            Vector2 change = (target - pos);
             Vector2 lastPosition = pos;
 
             // Sweep in steps of at most half a pixel (twice the length, plus one so zero movement
             // still gives one step). For example, a move of (3,4) has length 5 and gives 11 steps
             // of about 0.45 pixels each.
-            int amountToTry = (int)(change2.Length() * 2f) + 1;
-            Vector2 step = change2 / amountToTry;
+            int amountToTry = (int)(change.Length() * 2f) + 1;
+            Vector2 step = change / amountToTry;
             Vector2 nudge = Vector2.Zero;
 
             Rect rectToCheck = new Rect(0, 0, rect.getWidth, rect.getHeight);
@@ -374,7 +374,7 @@ namespace LanneRia.Colliders
                 // For purely horizontal walking, a step into ground is lifted up to 4 pixels so
                 // small ledges and slope seams are climbed instead of blocking. The lift is added
                 // back at the end through nudge.
-                if (vector2.Y == pos.Y && velocity.X != 0f)
+                if (target.Y == pos.Y && velocity.X != 0f)
                 {
                     Rect potentialTopPosition = CreateRectAtPosition(positionToTry, rect.getWidth, rect.getHeight);
                     if (Grounded(potentialTopPosition, velocity, creature.dropDown, creature.waterWalker))
@@ -415,24 +415,24 @@ namespace LanneRia.Colliders
                     // After a blocked diagonal move, the remaining X and then the remaining Y are
                     // retried separately through a throwaway Creature, so the creature slides
                     // along the wall or floor instead of stopping dead.
-                    if (change2.X != 0f && change2.Y != 0f && !creature.ignoreDiagonalMove)
+                    if (change.X != 0f && change.Y != 0f && !creature.ignoreDiagonalMove)
                     {
-                        int num2 = amountToTry - (i - 1);
-                        Vector2 change3 = step.X * Vector2.UnitX * (float)num2;
-                        Creature creature2 = new Creature((lastPosition + change3), creature.worldCollider.getWidth, creature.worldCollider.getHeight)
+                        int stepsLeft = amountToTry - (i - 1);
+                        Vector2 changeX = step.X * Vector2.UnitX * stepsLeft;
+                        Creature slider = new Creature((lastPosition + changeX), creature.worldCollider.getWidth, creature.worldCollider.getHeight)
                         {
                             oldPosition = lastPosition,
                             Velocity = velocity,
                             dropDown = creature.dropDown,
                             waterWalker = creature.waterWalker
                         };
-                        creature2.collisions.Set(creature.collisions);
-                        lastPosition = (WhereCanIGetTo(creature2));
-                        Vector2 change4 = step.Y * Vector2.UnitY * (float)num2;
-                        Vector2 newVector = (lastPosition + change4);
-                        creature2.oldPosition = lastPosition;
-                        creature2.Position = (newVector);
-                        lastPosition = (WhereCanIGetTo(creature2));
+                        slider.collisions.Set(creature.collisions);
+                        lastPosition = (WhereCanIGetTo(slider));
+                        Vector2 changeY = step.Y * Vector2.UnitY * stepsLeft;
+                        Vector2 newVector = (lastPosition + changeY);
+                        slider.oldPosition = lastPosition;
+                        slider.Position = (newVector);
+                        lastPosition = (WhereCanIGetTo(slider));
                     }
                     break;
                 }
@@ -580,11 +580,11 @@ namespace LanneRia.Colliders
         public static List<Creature> GetPossiblyCollidingCreatures(Creature creature, Rect test)
         {
             List<Creature> list = new List<Creature>();
-            foreach (Creature creature2 in worldCreatures)
+            foreach (Creature other in worldCreatures)
             {
-                if (creature != creature2 && creature2.type != CreatureType.npc && Between(creature2.worldCollider, test))
+                if (creature != other && other.type != CreatureType.npc && Between(other.worldCollider, test))
                 {
-                    list.Add(creature2);
+                    list.Add(other);
                 }
             }
             return list;
@@ -594,67 +594,67 @@ namespace LanneRia.Colliders
         {
             // Grounded means that one pixel below the rect is blocked by a slope surface or by the
             // world rects under the given drop and water rules.
-            Rect rect2 = new Rect(rect.getX, rect.getY + 1, rect.getWidth, rect.getHeight);
-            bool flag = CollisionWithSlope(rect2);
-            if (!flag)
+            Rect below = new Rect(rect.getX, rect.getY + 1, rect.getWidth, rect.getHeight);
+            bool grounded = CollisionWithSlope(below);
+            if (!grounded)
             {
-                flag = !HasRoomForRect(rect2, velocity, dropDown, waterWalk);
+                grounded = !HasRoomForRect(below, velocity, dropDown, waterWalk);
             }
-            return flag;
+            return grounded;
         }
 
         public static bool GroundedDropablesAreSolid(Rect rect)
         {
-            Rect rect2 = new Rect(rect.getX, rect.getY + 1, rect.getWidth, rect.getHeight);
-            bool flag = CollisionWithSlope(rect2);
-            if (!flag)
+            Rect below = new Rect(rect.getX, rect.getY + 1, rect.getWidth, rect.getHeight);
+            bool grounded = CollisionWithSlope(below);
+            if (!grounded)
             {
-                flag = !HasRoomForRectDropablesAreSolid(rect2);
+                grounded = !HasRoomForRectDropablesAreSolid(below);
             }
-            return flag;
+            return grounded;
         }
 
         public static bool CollisionWithGround(Rect rect, Vector2 vel = default)
         {
-            bool flag = CollisionWithSlope(rect);
-            if (!flag)
+            bool collides = CollisionWithSlope(rect);
+            if (!collides)
             {
-                flag = !HasRoomForRect(rect, vel, false, false);
+                collides = !HasRoomForRect(rect, vel, false, false);
             }
-            return flag;
+            return collides;
         }
 
         public static bool CollisionWithGroundDropablesAreSolid(Rect rect)
         {
-            bool flag = CollisionWithSlope(rect);
-            if (!flag)
+            bool collides = CollisionWithSlope(rect);
+            if (!collides)
             {
-                flag = !HasRoomForRectDropablesAreSolid(rect);
+                collides = !HasRoomForRectDropablesAreSolid(rect);
             }
-            return flag;
+            return collides;
         }
 
         public static void GroundCreature(Creature creature, int iterations = -1)
         {
             Rect rect = MakeCopyOfRect(creature.worldCollider);
-            bool flag = false;
+            bool found = false;
             // A small downward velocity is passed so that one-way platforms count as ground while
             // searching. The search runs at most the collider height, or the given iterations, and
             // the position is left unchanged if nothing is found.
             if (!Grounded(rect, new Vector2(0f, 0.01f), false, false))
             {
-                int num = (iterations == -1) ? rect.getHeight : iterations;
-                for (int i = 0; i < num; i++)
+                int steps = (iterations == -1) ? rect.getHeight : iterations;
+                for (int i = 0; i < steps; i++)
                 {
                     rect.setOffset(0, 1);
                     if (Grounded(rect, new Vector2(0f, 0.01f), false, false))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 creature.Position = rect.Pos;
             }
@@ -663,21 +663,21 @@ namespace LanneRia.Colliders
         public static void GroundRect(Rect rectToGround, int iterations = -1)
         {
             Rect rect = MakeCopyOfRect(rectToGround);
-            bool flag = false;
+            bool found = false;
             if (!Grounded(rect, Vector2.Zero, false, false))
             {
-                int num = (iterations == -1) ? rect.getHeight : iterations;
-                for (int i = 0; i < num; i++)
+                int steps = (iterations == -1) ? rect.getHeight : iterations;
+                for (int i = 0; i < steps; i++)
                 {
                     rect.setOffset(0, 1);
                     if (Grounded(rect, Vector2.Zero, false, false))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 // The passed rect is moved in place, so the caller's object is changed.
                 rectToGround.setPosition(rect.Pos);
@@ -687,21 +687,21 @@ namespace LanneRia.Colliders
         public static Vector2 GroundRectReturnPosition(Rect rectToGround, int iterations = -1)
         {
             Rect rect = MakeCopyOfRect(rectToGround);
-            bool flag = false;
+            bool found = false;
             if (!Grounded(rect, Vector2.Zero, false, false))
             {
-                int num = (iterations == -1) ? rect.getHeight : iterations;
-                for (int i = 0; i < num; i++)
+                int steps = (iterations == -1) ? rect.getHeight : iterations;
+                for (int i = 0; i < steps; i++)
                 {
                     rect.setOffset(0, 1);
                     if (Grounded(rect, Vector2.Zero, false, false))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 return rect.Pos;
             }
@@ -711,7 +711,7 @@ namespace LanneRia.Colliders
         public static void ShuntAboveGround(Creature creature)
         {
             Rect rect = MakeCopyOfRect(creature.worldCollider);
-            bool flag = false;
+            bool found = false;
             if (CollisionWithGround(rect, default))
             {
                 // The search goes up to twice the height. If nothing free is found the creature
@@ -721,12 +721,12 @@ namespace LanneRia.Colliders
                     rect.setOffset(0, -1);
                     if (!CollisionWithGround(rect, default))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 creature.Position = rect.Pos;
             }
@@ -735,7 +735,7 @@ namespace LanneRia.Colliders
         public static void ShuntBelowGround(Creature creature)
         {
             Rect rect = MakeCopyOfRect(creature.worldCollider);
-            bool flag = false;
+            bool found = false;
             if (CollisionWithGround(rect, default))
             {
                 for (int i = 0; i < rect.getHeight * 2; i++)
@@ -743,12 +743,12 @@ namespace LanneRia.Colliders
                     rect.setOffset(0, 1);
                     if (!CollisionWithGround(rect, default))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 creature.Position = rect.Pos;
             }
@@ -757,10 +757,10 @@ namespace LanneRia.Colliders
         public static Vector2 ShuntBelowGround(Rect shuntRect, int loop = 0)
         {
             Vector2 pos = shuntRect.Pos;
-            int num = (loop > 0) ? loop : (shuntRect.getHeight * 2);
+            int steps = (loop > 0) ? loop : (shuntRect.getHeight * 2);
             if (CollisionWithGround(shuntRect, default))
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < steps; i++)
                 {
 
                     shuntRect.setOffset(0, 1);
@@ -781,7 +781,7 @@ namespace LanneRia.Colliders
         public static Vector2 ShuntAboveGround(Rect collider, int loop = 0)
         {
             Vector2 pos = collider.Pos;
-            bool flag = false;
+            bool found = false;
             if (loop <= 0)
             {
                 loop = collider.getHeight * 2;
@@ -793,12 +793,12 @@ namespace LanneRia.Colliders
                     collider.setOffset(0, -1);
                     if (!CollisionWithGround(collider, default))
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (found)
             {
                 return collider.Pos;
             }
@@ -1325,25 +1325,25 @@ namespace LanneRia.Colliders
 
         public static bool CollisionWithSlope(Rect groundRect)
         {
-            bool flag = false;
-            Rect rect = null;
+            bool overlaps = false;
+            Rect slope = null;
             for (int i = 0; i < worldSlopes.Count; i++)
             {
                 Rect slopeRect = worldSlopes[i];
                 if (Between(groundRect, slopeRect))
                 {
-                    flag = true;
-                    Rect rect2 = rect;
-                    rect = slopeRect;
-                    if (rect2 != null)
+                    overlaps = true;
+                    Rect previous = slope;
+                    slope = slopeRect;
+                    if (previous != null)
                     {
-                        rect = CorrectSlope(slopeRect, rect2, rect);
+                        slope = CorrectSlope(slopeRect, previous, slope);
                     }
                 }
             }
             // When several slopes overlap the rect, CorrectSlope picks one; the result is true
             // only if the rect actually reaches that slope's surface, not merely its bounding box.
-            return flag && rect != null && SlopeTCol(groundRect, rect);
+            return overlaps && slope != null && SlopeTCol(groundRect, slope);
         }
 
         private static bool SlopeTCol(Rect groundRect, Rect slopeRect)
