@@ -998,12 +998,12 @@ namespace LanneRia
         public static Vector2 CatMull(Vector2 p0, Vector2 p1, Vector2 p2, Vector2 p3, float t)
         {
             Vector2 vector = new Vector2(0, 0);
-            float num = t * t;
-            float num2 = num * t;
+            float tSquared = t * t;
+            float tCubed = tSquared * t;
             // A Catmull-Rom spline between p1 and p2: t 0 gives p1 and t 1 gives p2, while p0 and
             // p3 only shape the tangents.
-            vector.X = 0.5f * (2f * p1.X + (-p0.X + p2.X) * t + (2f * p0.X - 5f * p1.X + 4f * p2.X - p3.X) * num + (-p0.X + 3f * p1.X - 3f * p2.X + p3.X) * num2);
-            vector.Y = 0.5f * (2f * p1.Y + (-p0.Y + p2.Y) * t + (2f * p0.Y - 5f * p1.Y + 4f * p2.Y - p3.Y) * num + (-p0.Y + 3f * p1.Y - 3f * p2.Y + p3.Y) * num2);
+            vector.X = 0.5f * (2f * p1.X + (-p0.X + p2.X) * t + (2f * p0.X - 5f * p1.X + 4f * p2.X - p3.X) * tSquared + (-p0.X + 3f * p1.X - 3f * p2.X + p3.X) * tCubed);
+            vector.Y = 0.5f * (2f * p1.Y + (-p0.Y + p2.Y) * t + (2f * p0.Y - 5f * p1.Y + 4f * p2.Y - p3.Y) * tSquared + (-p0.Y + 3f * p1.Y - 3f * p2.Y + p3.Y) * tCubed);
             return vector;
         }
 

@@ -710,7 +710,7 @@ namespace LanneRia.GameObjects
                         if (attackProcessor.frames >= 10 && attackProcessor.frames % 10 == 0 && !summoned)
                         {
                             Boss1StoneThing stoneThing = new Boss1StoneThing(Position, 48, 114, 3, true);
-                            int num3 = 0;
+                            int tries = 0;
                             bool summonThisOne = false;
                             // Tries to find a spot not touching the boss, other pillars, the arena
                             // edges or the ground; after more than 10 tries the last spot is used
@@ -719,7 +719,7 @@ namespace LanneRia.GameObjects
                             {
                                 summonThisOne = true;
 
-                                stoneThing.Position.X = _Determine_PillarPos((int)worldCollider.getCenter.X, (int)Player.worldCollider.getCenter.X, worldCollider.getLeft, worldCollider.getRight, stoneThing.worldCollider.getWidth, num3);
+                                stoneThing.Position.X = _Determine_PillarPos((int)worldCollider.getCenter.X, (int)Player.worldCollider.getCenter.X, worldCollider.getLeft, worldCollider.getRight, stoneThing.worldCollider.getWidth, tries);
                                 stoneThing.startingPosition.X = stoneThing.Position.X;
 
                                 Colliders.Rect rect = Collision.MakeCopyOfRect(stoneThing.worldCollider);
@@ -782,12 +782,12 @@ namespace LanneRia.GameObjects
                                     }
                                 }
 
-                                if (num3 > 10)
+                                if (tries > 10)
                                 {
                                     summonThisOne = true;
                                 }
 
-                                num3++;
+                                tries++;
                             }
                             while (!summonThisOne);
                             RoomManager.instance.currentRoom.AddExtraEnemy(stoneThing);
