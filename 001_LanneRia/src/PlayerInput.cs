@@ -1070,7 +1070,6 @@ namespace LanneRia
                 }
 
                 Vector2 spawnPos = Vector2.Zero;
-                bool spawnSet = false;
                 //after teleport, poop you out at a random door
                 if (door != null && interacts.Count > 0)
                 {
@@ -1111,7 +1110,6 @@ namespace LanneRia
                         spawnPos.X = res.collider.getCenter.X - GameManager.GetPlayer().worldCollider.getWidth / 2;
                         spawnPos.Y = res.collider.getBottom;
                     }
-                    spawnSet = true;
                 }
                 //if we have no interacts, goto door
                 else if (door != null)

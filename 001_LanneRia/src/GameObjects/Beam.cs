@@ -306,7 +306,6 @@ namespace LanneRia.GameObjects
             float RxS = FunctionDump.CrossProduct(R, S);
             float QpPxR = FunctionDump.CrossProduct(QpP, R);
 
-            float DEBUGSUM = Math.Abs(RxS + QpPxR);
 
             if (Math.Abs(RxS) <= epsilon && Math.Abs(QpPxR) <= epsilon)
             {
