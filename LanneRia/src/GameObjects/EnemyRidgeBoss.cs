@@ -188,7 +188,7 @@ namespace LanneRia.GameObjects
             bool dangerMove = true;
 
 
-            // Only a zero setNumber is randomly bumped by 0..2, shifting where the safe moves
+            // Only a zero setNumber is randomly bumped by 0..3, shifting where the safe moves
             // fall.
             if (setNumber == 0) setNumber += RNG.GetI(0, 3);
 
