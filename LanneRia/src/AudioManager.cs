@@ -943,11 +943,11 @@ namespace LanneRia
 
 			// With no eyes of a kind, the 999999 sentinel distance pushes the volume below 0,
 			// which stops that loop.
-			EyeSounds(true,spawnpos_A, minimumdist_A, minimumxdist_A, minimumdist_A);
-			EyeSounds(false, spawnpos_B, minimumdist_B, minimumxdist_B, minimumdist_B);
+			EyeSounds(true,spawnpos_A, minimumdist_A, minimumxdist_A);
+			EyeSounds(false, spawnpos_B, minimumdist_B, minimumxdist_B);
 		}
 
-		private static void EyeSounds(bool typeA,Vector2 closestPos_A, float closestDist_A, float closestX_A, float dist_A)
+		private static void EyeSounds(bool typeA,Vector2 closestPos_A, float closestDist_A, float closestX_A)
 		{
 			// SOUND
 			float sndvol = 0.8f;
@@ -958,7 +958,7 @@ namespace LanneRia
 			{
 				// Reaches silence at dist of about 0.67 virtual widths, since 0.5 * 3 * 0.667 is
 				// about 1.
-				float dist2 = dist_A / Resolution.getVirtualWidth * 0.5f;
+				float dist2 = closestDist_A / Resolution.getVirtualWidth * 0.5f;
 
 				sndvol *= 1f - (dist2 * 3);
 
