@@ -6,7 +6,7 @@ namespace LanneRia.Tests
 {
     /// <summary>
     /// One Game1 for the whole run, started as Program starts it, from the folder that holds
-    /// Content/ and with no settings or saves, and stepped a frame at a time.
+    /// Content/ and with no settings, saves or unlocked achievements, and stepped a frame at a time.
     /// </summary>
     public class GameFixture : IDisposable
     {
@@ -18,6 +18,7 @@ namespace LanneRia.Tests
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             if (Directory.Exists("Content/Data"))
                 Directory.Delete("Content/Data", true);
+            File.Delete(Steamworks.SteamUserStats.StatsFile);
             Game = new Game1();
             Game.IsFixedTimeStep = false;
             Game.RunOneFrame();

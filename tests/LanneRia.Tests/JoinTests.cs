@@ -6,8 +6,8 @@ using Xunit;
 namespace LanneRia.Tests
 {
     /// <summary>
-    /// The checkpoint, the death count, the speed-run timer, the monastery boss flag and the area
-    /// map, each through the running game.
+    /// The checkpoint, the death count, the speed-run timer, the monastery boss flag and
+    /// achievement and the area map, each through the running game.
     /// </summary>
     [Collection("game")]
     public class JoinTests
@@ -84,6 +84,24 @@ namespace LanneRia.Tests
 
             Assert.True(GameManager.BossMonasteryKilled);
             Assert.False(GameManager.BossRidgeKilled);
+        }
+
+        [Fact]
+        public void TheMonasteryBossBarFadingOutUnlocksTheMonasteryAchievement()
+        {
+            fixture.StartNewGame();
+            RoomManager.instance.ChangeRoomTo(71, true);
+            fixture.Frames(2);
+            var heart = RoomManager.instance.currentRoom.extraObjects.OfType<MonBossHeart>().Single();
+            heart.HP--;
+            Assert.True(fixture.RunUntil(() => heart.triggered, 60));
+
+            heart.Die();
+
+            Assert.True(fixture.RunUntil(() => GameManager.GetGameUI().GetBoss() == null, 300));
+            fixture.Frames(1);
+            Steamworks.SteamUserStats.GetAchievement("Monastery", out bool unlocked);
+            Assert.True(unlocked);
         }
 
         [Fact]

@@ -149,7 +149,7 @@ namespace LanneRia.GameObjects
                 SteamManager.AchievementQueue.Add("EpicRidge");
 
             if (GameManager.BossMonasteryKilled)
-                SteamManager.AchievementQueue.Add("修道院");
+                SteamManager.AchievementQueue.Add("Monastery");
             if (GameManager.BossMonasteryNoDamage)
                 SteamManager.AchievementQueue.Add("EpicMonastery");
 
