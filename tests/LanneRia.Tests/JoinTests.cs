@@ -72,13 +72,19 @@ namespace LanneRia.Tests
             Assert.NotEqual(time, SpeedRun.GetTime());
         }
 
-        [Fact]
-        public void TheMonasteryHeartsDeathSetsOnlyTheMonasteryBossFlag()
+        // A new game, then the monastery boss room; its heart.
+        MonBossHeart EnterTheMonasteryBossRoom()
         {
             fixture.StartNewGame();
             RoomManager.instance.ChangeRoomTo(71, true);
             fixture.Frames(2);
-            var heart = RoomManager.instance.currentRoom.extraObjects.OfType<MonBossHeart>().Single();
+            return RoomManager.instance.currentRoom.extraObjects.OfType<MonBossHeart>().Single();
+        }
+
+        [Fact]
+        public void TheMonasteryHeartsDeathSetsOnlyTheMonasteryBossFlag()
+        {
+            var heart = EnterTheMonasteryBossRoom();
 
             heart.Die();
 
@@ -89,10 +95,7 @@ namespace LanneRia.Tests
         [Fact]
         public void TheMonasteryBossBarFadingOutUnlocksTheMonasteryAchievement()
         {
-            fixture.StartNewGame();
-            RoomManager.instance.ChangeRoomTo(71, true);
-            fixture.Frames(2);
-            var heart = RoomManager.instance.currentRoom.extraObjects.OfType<MonBossHeart>().Single();
+            var heart = EnterTheMonasteryBossRoom();
             heart.HP--;
             Assert.True(fixture.RunUntil(() => heart.triggered, 60));
 
